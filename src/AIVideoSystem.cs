@@ -36,12 +36,25 @@ namespace SpeechLib {
 
     [TypeIdentifier]
     [Guid("269316D8-57BD-11D2-9EEE-00C04F797396")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [ComImport()]
     public interface ISpeechVoice {
         // Methods
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(12)]
         int Speak([In, MarshalAs(UnmanagedType.BStr)] string Text, [In, Optional, DefaultParameterValue(SpeechVoiceSpeakFlags.SVSFDefault)] SpeechVoiceSpeakFlags Flags);
+    }
+
+    [Guid("269316D8-57BD-11D2-9EEE-00C04F797396")]
+    [CoClass(typeof(SpVoiceClass))]
+    [ComImport()]
+    public interface SpVoice : ISpeechVoice {
+    }
+
+    [Guid("96749377-3391-11D2-9EE3-00C04F797396")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ComImport()]
+    public class SpVoiceClass {
     }
 }
 namespace AiVideoSystem.Model {

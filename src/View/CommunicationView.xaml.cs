@@ -95,7 +95,7 @@ namespace AiVideoSystem.View
             //绑定护帮服务
             int holdPosition = ConfigurationManager.AppSettings["LastPosition"] == null ? 0 : Convert.ToInt32(ConfigurationManager.AppSettings["LastPosition"]);
             // Without a LastPosition setting, hold detection listens at position 0.
-            ConfigSetViewModel.Instance.DataSenderServer.ListeningHoldDetection(holdPosition);
+            ConfigSetViewModel.Instance.DataSenderServer.ListeningHoldDetection(holdPosition, lastDirection, null);
 
             //改变视频播放
             ThreadStart ts = new ThreadStart(() =>

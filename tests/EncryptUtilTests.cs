@@ -1,0 +1,26 @@
+using AiVideoSystem.Common.Encryp;
+using Xunit;
+
+namespace AiVideoSystem.Tests
+{
+    public class EncryptUtilTests
+    {
+        [Fact]
+        public void ConnectionStringSurvivesTheDesPair()
+        {
+            string plain = "Server=localhost;Database=aivideo;Uid=aivideo;Pwd=secret;";
+            string coded = EncryptUtil.EncryptDES(plain, "YOUR_KEY");
+
+            Assert.NotEqual(plain, coded);
+            Assert.Equal(plain, EncryptUtil.DecryptDES(coded, "YOUR_KEY"));
+        }
+
+        [Fact]
+        public void PlainConnectionStringIsHandedBackUnchanged()
+        {
+            string plain = "Server=localhost;Database=aivideo;Uid=aivideo;Pwd=secret;";
+
+            Assert.Equal(plain, EncryptUtil.DecryptDES(plain, "YOUR_KEY"));
+        }
+    }
+}
