@@ -3,6 +3,7 @@ using System.Windows;
 using Core.IO;
 using AiVideoSystem;
 using System.Threading;
+using System.Text;
 
 namespace AiVideoSystem
 {
@@ -14,6 +15,8 @@ namespace AiVideoSystem
         private Mutex mutex;
         public App()
         {
+            // gb2312 等代码页编码需先注册，ConfigSetViewModel 的成员初始化时就会用到
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             this.Startup += new StartupEventHandler(App_Startup);
             this.Exit += new ExitEventHandler(App_Exit);
         }
