@@ -177,8 +177,11 @@ namespace AiVideoSystem
                         }
                         break;
                     case "gridAdminCheck":
+                        AdminCheck();
                         break;
                     case "gridLogOff":
+                        this.container.Visibility = Visibility.Collapsed;
+                        this.gridLogin.Visibility = Visibility.Visible;
                         break;
                     case "gridMin":
                         LogLogic.AddOperatorLog("用户操作", "窗体最小化", "窗体最小化");
@@ -234,6 +237,32 @@ namespace AiVideoSystem
 
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
+            if (e.Key == Key.Enter)
+            {
+                AdminCheck();
+            }
+        }
+
+        /// <summary>
+        /// 校验登录：输入的密码按 Password.Encode 编码后与用户表中的密码比对，
+        /// 通过后记下当前用户并重新显示页面，否则提示且停留在登录面板
+        /// </summary>
+        private void AdminCheck()
+        {
+            string name, role;
+            int id;
+            string password = DB.DataModel.GetPassword(this.txtAdminUser.Text, out name, out id, out role);
+            if (password.Length == 0 || password != Password.Encode(this.txtAdminPassword.Password))
+            {
+                MessageBox.Show("用户名或密码错误！", "提示", MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                return;
+            }
+            ConfigSetViewModel.Instance.UserID = id;
+            ConfigSetViewModel.Instance.UserName = name;
+            ConfigSetViewModel.Instance.UserRole = role;
+            this.txtAdminPassword.Clear();
+            this.gridLogin.Visibility = Visibility.Collapsed;
+            this.container.Visibility = Visibility.Visible;
         }
 
         /// <summary>

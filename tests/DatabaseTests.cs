@@ -105,6 +105,25 @@ namespace AiVideoSystem.Tests
         }
 
         [Fact]
+        public void GetPasswordFindsOnlyActiveUsers()
+        {
+            string coded = Password.Encode("123456");
+            string insert = "insert into users (code,name,password,role,status) values ('{0}','{1}','" + coded + "','{2}',{3})";
+            Assert.True(Database.InsertDataTable(string.Format(insert, host, "张三", "admin", 1)));
+            Assert.True(Database.InsertDataTable(string.Format(insert, host + "d", "李四", "user", 0)));
+            int expectedId = Convert.ToInt32(Database.SelectOne("select id from users where code='" + host + "'"));
+
+            string name, role;
+            int id;
+            Assert.Equal(coded, DataModel.GetPassword(host, out name, out id, out role));
+            Assert.Equal(("张三", expectedId, "admin"), (name, id, role));
+
+            Assert.Equal("", DataModel.GetPassword(host + "d", out name, out id, out role));
+            Assert.Equal("", name);
+            Assert.Equal("", DataModel.GetPassword(host + "x", out name, out id, out role));
+        }
+
+        [Fact]
         public void CleanDataMovesOldAlarmsToHistory()
         {
             Assert.True(logic.WriteRealAlarm(Alarm("RQ_001", Day(-40) + " 08:00:00")));

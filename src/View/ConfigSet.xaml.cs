@@ -282,7 +282,7 @@ namespace AiVideoSystem
                     MessageBox.Show("IP地址格式不正确");
                 }
             }
-            else if (!tmp.Contains(e.Key.ToString()))
+            else if (!tmp.Contains(KeyText(e.Key)))
             {
                 MessageBox.Show("非法字符");
             }
@@ -291,10 +291,24 @@ namespace AiVideoSystem
         private void UploadPort_KeyUp(object sender, KeyEventArgs e)
         {
             string tmp = "0123456789";
-            if (!tmp.Contains(e.Key.ToString()))
+            if (!tmp.Contains(KeyText(e.Key)))
             {
                 MessageBox.Show("非法字符");
             }
+        }
+
+        /// <summary>
+        /// 按键对应的字符：数字键（主键盘和小键盘）为数字，点号键为"."，其它键为键名
+        /// </summary>
+        private static string KeyText(Key key)
+        {
+            if (key >= Key.D0 && key <= Key.D9)
+                return ((char)('0' + (key - Key.D0))).ToString();
+            if (key >= Key.NumPad0 && key <= Key.NumPad9)
+                return ((char)('0' + (key - Key.NumPad0))).ToString();
+            if (key == Key.OemPeriod || key == Key.Decimal)
+                return ".";
+            return key.ToString();
         }
 
         private void SleepTime(int waitTime)
