@@ -45,6 +45,27 @@ namespace AiVideoSystem.Tests
         }
 
         [Fact]
+        public void AlarmPictureComesFromTheFileElseFromThePictureTable()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            RealAlarms withFile = Alarm("RQ_001", Day(0) + " 08:00:00");
+            withFile.Picture = file;
+            withFile.ImageId = "unused";
+            RealAlarms stored = Alarm("RQ_001", Day(0) + " 09:00:00");
+            stored.Picture = "/no/such/file.jpg";
+            stored.ImageId = host;
+            Assert.True(logic.WriteRealAlarm(withFile));
+            Assert.True(logic.WriteRealAlarm(stored));
+            Assert.True(Database.InsertDataTable("insert into picture (name,picture) values ('" + host + "','QUJD')"));
+
+            List<RealAlarms> alarms = logic.QueryRealAlarms(Day(0), Day(0), host);
+
+            Assert.Equal(new[] { "QUJD", "AQID" }, alarms.Select(x => x.Image));
+            System.IO.File.Delete(file);
+        }
+
+        [Fact]
         public void CoalReadingsAreSummedByDayMonthAndYear()
         {
             foreach (string time in new[] { "2021/03/05 08:00:00.000", "2021/03/05 20:00:00.000", "2021/03/06 08:00:00.000", "2021/04/01 08:00:00.000", "2022/01/01 08:00:00.000" })
@@ -60,6 +81,16 @@ namespace AiVideoSystem.Tests
 
             var byYear = logic.QueryCoalWeightByYear("2021-01-01", "2022-12-31", host).ToDictionary(w => w.Time, w => double.Parse(w.Volume));
             Assert.Equal(new Dictionary<string, double> { { "2021", 5 }, { "2022", 1 } }, byYear);
+        }
+
+        [Fact]
+        public void LaserDistancesAndCarPlatesKeepToTheirOwnQueries()
+        {
+            Assert.True(logic.WriteLaserDistance(new LaserDistance { Camera = "C1", AiCode = host, AiChanel = "1", Seq = "1", Time = "2021-03-05 08:00:00", Message = "{}", Distance = "12.5", Unit = "m" }));
+            Assert.True(logic.WriteCarPlate(new CarPlate { Camera = "C1", AiCode = host, AiChanel = "", Seq = "", Time = "2021-03-05 09:00:00", Message = "{}", Plate = "", PlateType = "" }));
+
+            Assert.Equal("12.5", Assert.Single(logic.QueryLaserDistance("2021-03-05", "2021-03-05", host)).Distance);
+            Assert.Equal("{}", Assert.Single(logic.QueryCarPlate("2021-03-05", "2021-03-05", host)).Message);
         }
 
         [Fact]
@@ -91,6 +122,11 @@ namespace AiVideoSystem.Tests
             OperatorLog log = Assert.Single(logs);
             Assert.Equal(host, log.Name);
             Assert.Equal(1, log.Operator);
+
+            // 姓名为空时不按姓名过滤
+            var names = LogLogic.QueryOperatorLog("2021-03-05 00:00:00", "2021-03-06 00:00:00", "").Select(x => x.Name).ToList();
+            Assert.Contains(host, names);
+            Assert.Contains(host + "x", names);
         }
 
         [Fact]
