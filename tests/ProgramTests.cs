@@ -36,7 +36,6 @@ namespace AiVideoSystem.Tests
             Assert.False(camera.Player.CameraPTZControl(21, 0, 4));
             Assert.False(camera.Player.CameraGotoPreSet(1));
             Assert.Equal(-1, camera.Player.CameraCapturePictureEx(new byte[16], 16));
-            Assert.False(camera.IsOnline);
         }
 
         [Fact]

@@ -56,7 +56,6 @@ namespace AiVideoSystem.ViewModel
                     LocalLog.LogError("摄像机操作", "登录设备失败：Ip=" + camera.Ip, "错误码=" + CHCNetSDK.NET_DVR_GetLastError());
                 }
             }
-            camera.IsOnline = userId >= 0;
             return userId;
         }
 
