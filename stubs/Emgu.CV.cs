@@ -81,8 +81,8 @@ namespace Emgu.CV
             set { data[row, col] = value; }
         }
 
-        public int Rows { get { return data.GetLength(0); } }
-        public int Cols { get { return data.GetLength(1); } }
+        private int Rows { get { return data.GetLength(0); } }
+        private int Cols { get { return data.GetLength(1); } }
 
         public static Matrix<TDepth> operator *(double scale, Matrix<TDepth> m)
         {
