@@ -33,7 +33,7 @@ namespace AiVideoSystem.Controller
         public ucCameraForm()
         {
             InitializeComponent();
-            cbStatus.ItemsSource = new string[] { "正常", "报警", "维护", "停用" };
+            cbStatus.ItemsSource = new string[] { "正常", "断线", "检修", "停用" };
             this.DataContext = ConfigSetViewModel.Instance.CurrentCamera;
             cbAiType.ItemsSource = new string[] { "巡检分析", "皮带分析", "煤量分析", "区域入侵", "行为监管", "钻场分析", "距离监测", "超员检测", "环境隐患", "设备隐患" };
             cbStreamType.ItemsSource = new string[] { "SDK", "RTSP", "ONVIF", "RTMP", "HLS", "WebRTC" };

@@ -306,6 +306,8 @@ namespace AiVideoSystem.Model
             appSettingSection.Settings.Add("HoldCameraCount", Convert.ToString(ViewModel.ConfigSetViewModel.Instance.HoldCameraCount));
             appSettingSection.Settings.Remove("WorkDirction");
             appSettingSection.Settings.Add("WorkDirction", Convert.ToString(ViewModel.ConfigSetViewModel.Instance.WorkDirection));
+            appSettingSection.Settings.Remove("LocationType");
+            appSettingSection.Settings.Add("LocationType", ViewModel.ConfigSetViewModel.Instance.LocationType);
             appSettingSection.Settings.Remove("Threshold");
             appSettingSection.Settings.Add("Threshold", Convert.ToString(ViewModel.ConfigSetViewModel.Instance.Threshold));
             appSettingSection.Settings.Remove("AlarmConfirmTime");
