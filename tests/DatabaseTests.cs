@@ -84,6 +84,20 @@ namespace AiVideoSystem.Tests
         }
 
         [Fact]
+        public void GetNewCoalWeightGivesOnlyRowsAfterTheIdWithTheirIds()
+        {
+            foreach (string seq in new[] { "1", "2", "3" })
+            {
+                Assert.True(logic.WriteCoalWeight(new CoalWeight { Camera = host, AiCode = host, AiChanel = "1", Seq = seq, Time = "2021/03/05 08:00:00.000", Message = "{}", PerVolume = "50", Volume = "1", Speed = "2", VolumeTs = "1614931200" }));
+            }
+            int[] ids = Database.SelectDataTable("select id from coal_weight where ai_code='" + host + "' order by id").Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r["id"])).ToArray();
+
+            List<CoalWeight> newer = logic.GetNewCoalWeight(ids[0]);
+
+            Assert.Equal(new[] { (ids[2], "3"), (ids[1], "2") }, newer.Select(w => (w.Id, w.Seq)));
+        }
+
+        [Fact]
         public void LaserDistancesAndCarPlatesKeepToTheirOwnQueries()
         {
             Assert.True(logic.WriteLaserDistance(new LaserDistance { Camera = "C1", AiCode = host, AiChanel = "1", Seq = "1", Time = "2021-03-05 08:00:00", Message = "{}", Distance = "12.5", Unit = "m" }));

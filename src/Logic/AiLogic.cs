@@ -351,6 +351,7 @@ namespace AiVideoSystem.Logic
                 foreach (DataRow dr in dt.Rows)
                 {
                     Model.CoalWeight weight = new Model.CoalWeight();
+                    weight.Id = Convert.ToInt32(dr["id"]);
                     weight.Camera = dr["camera"].ToString();
                     weight.AiCode = dr["ai_code"].ToString();
                     weight.AiChanel = dr["ai_chanel"].ToString();
@@ -362,6 +363,7 @@ namespace AiVideoSystem.Logic
                     weight.Speed = dr["speed"].ToString();
                     weight.VolumeTs = dr["volume_ts"].ToString();
                     weight.Seq = dr["seq"].ToString();
+                    weight.Time = dr["time"].ToString();
                     weights.Add(weight);
                 }
             }
@@ -377,6 +379,7 @@ namespace AiVideoSystem.Logic
                 foreach (DataRow dr in dt.Rows)
                 {
                     Model.LaserDistance d = new Model.LaserDistance();
+                    d.Id = Convert.ToInt32(dr["id"]);
                     d.Camera = dr["camera"].ToString();
                     d.AiCode = dr["ai_code"].ToString();
                     d.AiChanel = dr["ai_chanel"].ToString();
@@ -386,6 +389,7 @@ namespace AiVideoSystem.Logic
                     d.Distance = dr["distance"].ToString();
                     d.Unit = dr["unit"].ToString();
                     d.Seq = dr["seq"].ToString();
+                    d.Time = dr["time"].ToString();
                     ds.Add(d);
                 }
             }
@@ -401,6 +405,7 @@ namespace AiVideoSystem.Logic
                 foreach (DataRow dr in dt.Rows)
                 {
                     Model.PeopleCount d = new Model.PeopleCount();
+                    d.Id = Convert.ToInt32(dr["id"]);
                     d.Camera = dr["camera"].ToString();
                     d.AiCode = dr["ai_code"].ToString();
                     d.AiChanel = dr["ai_chanel"].ToString();
@@ -424,6 +429,7 @@ namespace AiVideoSystem.Logic
                 foreach (DataRow dr in dt.Rows)
                 {
                     Model.CarPlate d = new Model.CarPlate();
+                    d.Id = Convert.ToInt32(dr["id"]);
                     d.Camera = dr["camera"].ToString();
                     d.AiCode = dr["ai_code"].ToString();
                     d.AiChanel = dr["ai_chanel"].ToString();

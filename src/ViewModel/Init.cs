@@ -68,6 +68,7 @@ namespace AiVideoSystem.ViewModel
                         }
                     }
                     ConfigSetViewModel.Instance.IsRunning = true;
+                    StartNoticeServer();
 
                     Thread.Sleep(500);
                     //初始化线程
@@ -106,6 +107,16 @@ namespace AiVideoSystem.ViewModel
                 ConfigSetViewModel.Instance.DataReciveServer.ReciveStart();
                 ConfigSetViewModel.Instance.ShownDataSendMsg("发送服务已经启动...", 100);
             }
+        }
+        /// <summary>
+        /// 启动通知服务：新的报警、煤量、测距记录发给订阅的客户端
+        /// </summary>
+        public static void StartNoticeServer()
+        {
+            DataServiceModel server = ConfigSetViewModel.Instance.DataSenderServer;
+            server.QueryAndSend();
+            new Thread(() => server.ListeningCoalDetection()) { IsBackground = true }.Start();
+            new Thread(() => server.ListeningLaserDetection()) { IsBackground = true }.Start();
         }
         /// <summary>
         /// 启动侦听服务
