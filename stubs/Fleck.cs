@@ -39,7 +39,7 @@ namespace Fleck
         void Close();
     }
 
-    public class WebSocketServer
+    public class WebSocketServer : IDisposable
     {
         private readonly TcpListener listener;
 
@@ -73,6 +73,14 @@ namespace Fleck
                     _ = connection.RunAsync();
                 }
             });
+        }
+
+        /// <summary>
+        /// 停止侦听；已建立的连接不受影响
+        /// </summary>
+        public void Dispose()
+        {
+            listener.Stop();
         }
     }
 
@@ -197,11 +205,30 @@ namespace Fleck
         {
             if (socket != null && socket.State == WebSocketState.Open)
             {
-                _ = socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+                _ = CloseAfterSendsAsync();
             }
             else
             {
                 client.Close();
+            }
+        }
+
+        /// <summary>
+        /// 等此前的发送完成后再发关闭帧
+        /// </summary>
+        private async Task CloseAfterSendsAsync()
+        {
+            await sendLock.WaitAsync();
+            try
+            {
+                await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                sendLock.Release();
             }
         }
     }

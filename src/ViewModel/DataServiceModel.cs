@@ -28,11 +28,17 @@ namespace AiVideoSystem.ViewModel
         private string curFrontIp = "";
         private string curBackIp = "";
         private int ExternLen = 8192;
+        //侦听服务，停止时关闭侦听
+        private WebSocketServer server = null;
 
         public void Start(int port)
         {
             FleckLog.Level = LogLevel.Debug;
-            var server = new WebSocketServer("ws://0.0.0.0:" + port);
+            if (server != null)
+            {
+                server.Dispose();
+            }
+            server = new WebSocketServer("ws://0.0.0.0:" + port);
             server.Start(socket =>
             {
                 //建立连接
@@ -275,6 +281,11 @@ namespace AiVideoSystem.ViewModel
                         ConfigSetViewModel.Instance.SocketTypeDict.Remove(socket);
                     }
                 }
+                if (server != null)
+                {
+                    server.Dispose();
+                    server = null;
+                }
             }
             catch (Exception ex)
             {
@@ -371,7 +382,15 @@ namespace AiVideoSystem.ViewModel
                             ha.WebSocket.Opened += new EventHandler(WebSocket4Net_Opened);
                             ha.WebSocket.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(websocket_Error);
                             ha.WebSocket.Closed += new EventHandler(websocket_Closed);
-                            ha.WebSocket.MessageReceived += new EventHandler<MessageReceivedEventArgs>(WebSocket4Net_HoldReceivedHT);
+                            //按分析服务端类型接收消息
+                            if (ha.Type.ToUpper().Equals("ZA") || ha.Type.ToUpper().Equals("YY"))
+                            {
+                                ha.WebSocket.MessageReceived += new EventHandler<MessageReceivedEventArgs>(WebSocket4Net_HoldReceivedZA);
+                            }
+                            else
+                            {
+                                ha.WebSocket.MessageReceived += new EventHandler<MessageReceivedEventArgs>(WebSocket4Net_HoldReceivedHT);
+                            }
                             ha.WebSocket.DataReceived += new EventHandler<DataReceivedEventArgs>(WebSocket4Net_DataReceived);
                             ha.WebSocket.Open();
                             int waitTime = 0;
@@ -556,26 +575,23 @@ namespace AiVideoSystem.ViewModel
             {
                 string server = cameraFront1.HostIp;
                 curFChannel = cameraFront1.Chn;
-                if (server != curFrontIp)
+                foreach (HoldAnalysis ha in ConfigSetViewModel.Instance.HoldAnalysesList)
                 {
-                    foreach (HoldAnalysis ha in ConfigSetViewModel.Instance.HoldAnalysesList)
+                    if (ha.Ip.Equals(server))
                     {
-                        if (ha.Ip.Equals(server))
+                        curFrontIp = ha.Ip;
+                        webSocketFront = ha.WebSocket;
+                        if (ha.CameraDict.ContainsKey(cameraFront1.Chn))
                         {
-                            curFrontIp = ha.Ip;
-                            webSocketFront = ha.WebSocket;
-                            if (ha.CameraDict.ContainsKey(cameraFront1.Chn))
-                            {
-                                ha.CameraDict.Remove(cameraFront1.Chn);
-                            }
-                            ha.CameraDict.Add(cameraFront1.Chn, cameraFront1);
-                            if (PortWebSocketDict.ContainsKey(ha.LocalPort))
-                            {
-                                PortWebSocketDict.Remove(ha.LocalPort);
-                            }
-                            PortWebSocketDict.Add(ha.LocalPort, sockerServer);
-                            break;
+                            ha.CameraDict.Remove(cameraFront1.Chn);
                         }
+                        ha.CameraDict.Add(cameraFront1.Chn, cameraFront1);
+                        if (PortWebSocketDict.ContainsKey(ha.LocalPort))
+                        {
+                            PortWebSocketDict.Remove(ha.LocalPort);
+                        }
+                        PortWebSocketDict.Add(ha.LocalPort, sockerServer);
+                        break;
                     }
                 }
                 server = cameraBack1.HostIp;
