@@ -78,7 +78,7 @@ namespace AiVideoSystem
                 System.Threading.Thread.Sleep(100);
             }
             // The loading popup is hidden only once the system is running.
-            this.popupInit.Visibility = System.Windows.Visibility.Hidden;
+            this.popupInit.IsOpen = false;
             // The version comes from the resource assembly, which is normally the executable.
             this.tbVersion.Text = "版本号 " + Application.ResourceAssembly.GetName().Version.ToString();
             this.container.Visibility = Visibility.Visible;
