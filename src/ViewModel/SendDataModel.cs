@@ -81,6 +81,7 @@ namespace AiVideoSystem.ViewModel
             }
             else
             {
+                webSocket.Send(data);
                 return true;
             }
         }
