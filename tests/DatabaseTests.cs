@@ -171,6 +171,10 @@ namespace AiVideoSystem.Tests
             Assert.Equal("", DataModel.GetPassword(host + "d", out name, out id, out role));
             Assert.Equal("", name);
             Assert.Equal("", DataModel.GetPassword(host + "x", out name, out id, out role));
+
+            // 数据库结构自带的用户：README 中的 admin / admin
+            Assert.Equal(Password.Encode("admin"), DataModel.GetPassword("admin", out name, out id, out role));
+            Assert.Equal("admin", role);
         }
 
         [Fact]

@@ -68,6 +68,11 @@ CREATE TABLE IF NOT EXISTS users (
   is_receive INT NOT NULL DEFAULT 0
 ) DEFAULT CHARSET = utf8mb4;
 
+-- 初始用户：admin，密码 admin（按 Password.Encode 编码存放）
+INSERT INTO users (code, name, password, role, status)
+  SELECT 'admin', '管理员', 'Ke5jO/n/Nd4=', 'admin', 1 FROM DUAL
+  WHERE NOT EXISTS (SELECT 1 FROM users WHERE code = 'admin');
+
 -- 实时报警
 CREATE TABLE IF NOT EXISTS real_alarm (
   id INT AUTO_INCREMENT PRIMARY KEY,
