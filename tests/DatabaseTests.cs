@@ -105,6 +105,7 @@ namespace AiVideoSystem.Tests
 
             Assert.Equal("12.5", Assert.Single(logic.QueryLaserDistance("2021-03-05", "2021-03-05", host)).Distance);
             Assert.Equal("{}", Assert.Single(logic.QueryCarPlate("2021-03-05", "2021-03-05", host)).Message);
+            Assert.Equal("1", Database.SelectOne("select count(*) from laser_distance where ai_code='" + host + "'"));
         }
 
         [Fact]
@@ -167,6 +168,7 @@ namespace AiVideoSystem.Tests
             int id;
             Assert.Equal(coded, DataModel.GetPassword(host, out name, out id, out role));
             Assert.Equal(("张三", expectedId, "admin"), (name, id, role));
+            Assert.Equal("张三", logic.GetUsers().Single(u => u.Code == host).Name);
 
             Assert.Equal("", DataModel.GetPassword(host + "d", out name, out id, out role));
             Assert.Equal("", name);

@@ -40,15 +40,15 @@ namespace AiVideoSystem.DB
                 {
                     if (process.Start())//开始进程   
                     {
+                        output = process.StandardOutput.ReadToEnd();//先读取进程的输出，输出多于管道缓冲时进程才不会阻塞   
                         if (seconds == 0)
                         {
                             process.WaitForExit();//这里无限等待进程结束   
                         }
                         else
                         {
-                            process.WaitForExit(seconds); //等待进程结束，等待时间为指定的毫秒   
+                            process.WaitForExit(seconds * 1000); //等待进程结束，等待时间为指定的秒数   
                         }
-                        output = process.StandardOutput.ReadToEnd();//读取进程的输出   
                     }
                 }
                 catch

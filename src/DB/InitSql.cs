@@ -9,7 +9,8 @@ namespace AiVideoSystem.DB
 {
     static class InitSQL
     {
-        private static string installCommand = System.Environment.CurrentDirectory + "/mysql/bin/mysqld.exe install";       
+        // 路径加引号（外层引号由 cmd /C 去掉），安装目录含空格时命令不被拆开
+        private static string installCommand = "\"\"" + System.Environment.CurrentDirectory + "/mysql/bin/mysqld.exe\" install\"";       
         private static string configPath = System.Environment.CurrentDirectory + "/mysql/bin/my.ini";
         //配置mysql
         public static void InitMySQL()

@@ -129,7 +129,7 @@ CREATE TABLE IF NOT EXISTS coal_weight (
   volume_ts BIGINT
 ) DEFAULT CHARSET = utf8mb4;
 
--- 激光测距、人数统计和车牌（车牌行的 plate 不为 NULL）
+-- 激光测距和人数统计
 CREATE TABLE IF NOT EXISTS laser_distance (
   id INT AUTO_INCREMENT PRIMARY KEY,
   status INT NOT NULL DEFAULT 1,
@@ -150,6 +150,9 @@ CREATE TABLE IF NOT EXISTS laser_distance (
   plate VARCHAR(32),
   plate_type VARCHAR(32)
 ) DEFAULT CHARSET = utf8mb4;
+
+-- 车牌识别（与激光测距同列，WriteCarPlate 写 plate、plate_type）
+CREATE TABLE IF NOT EXISTS car_plate LIKE laser_distance;
 
 -- 操作日志
 CREATE TABLE IF NOT EXISTS logs (
@@ -179,18 +182,15 @@ CREATE OR REPLACE VIEW v_coal_weight AS
 
 CREATE OR REPLACE VIEW v_laser_distance AS
   SELECT d.*, c.ip, c.position
-  FROM laser_distance d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0
-  WHERE d.plate IS NULL;
+  FROM laser_distance d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0;
 
 CREATE OR REPLACE VIEW v_people_count AS
   SELECT d.id, d.status, d.camera, d.ai_code, d.ai_chanel, d.seq, d.time, d.message, d.distance AS count, c.ip, c.position
-  FROM laser_distance d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0
-  WHERE d.plate IS NULL;
+  FROM laser_distance d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0;
 
 CREATE OR REPLACE VIEW v_car_plate AS
   SELECT d.*, c.ip, c.position
-  FROM laser_distance d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0
-  WHERE d.plate IS NOT NULL;
+  FROM car_plate d LEFT JOIN camera c ON c.code = d.camera AND c.status <> 0;
 
 -- 把早于 days 天的报警移到历史表
 DROP PROCEDURE IF EXISTS BackupAlarm;

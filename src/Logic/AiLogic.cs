@@ -73,10 +73,9 @@ namespace AiVideoSystem.Logic
                     cam.HostIp = dr["ai_ip"].ToString();
                     cam.HostPort = dr["ai_port"].ToString();
                     cam.HostUser = dr["ai_user"].ToString();
-                    // A DataRow indexer does not return null for a database NULL; it returns
-                    // DBNull. When the column is NULL, Convert.ToInt32 on DBNull throws rather
-                    // than falling back to "0".
-                    cam.Chn = Convert.ToInt32(dr["chn"] != null ? dr["chn"] : "0");
+                    // A DataRow indexer returns DBNull for a database NULL, so a NULL column
+                    // falls back to "0".
+                    cam.Chn = Convert.ToInt32(dr["chn"] != DBNull.Value ? dr["chn"] : "0");
                     // An empty chanel value becomes channel 1, so the IR URL below always has a
                     // channel number.
                     cam.Chanel = Convert.ToInt32(dr["chanel"].ToString().Length > 0 ? dr["chanel"] : "1");
@@ -117,7 +116,7 @@ namespace AiVideoSystem.Logic
                     else if (st.Equals("ONVIF"))
                     {
                         cam.StreamType = "ONVIF";
-                        cam.OnvifChn = Convert.ToInt32(dr["onvif_chn"] != null ? dr["onvif_chn"] : "0");
+                        cam.OnvifChn = Convert.ToInt32(dr["onvif_chn"] != DBNull.Value ? dr["onvif_chn"] : "0");
                     }
                     else
                     {
@@ -162,10 +161,13 @@ namespace AiVideoSystem.Logic
                     {
                         if (cam.HostIp.Length > 0)
                         {
-                            Dictionary<string, Camera> dict = new Dictionary<string, Camera>() { { cam.Uid, cam } };
-                            // Keyed by the host IP, with a single entry keyed by the camera uid. A
-                            // second camera with the same HostIp makes Add throw.
-                            ConfigSetViewModel.Instance.ChnCameraDict.Add(cam.HostIp, dict);
+                            // Keyed by the host IP, with an entry keyed by the camera uid. Further
+                            // cameras on the same HostIp are added to that host's dictionary.
+                            if (!ConfigSetViewModel.Instance.ChnCameraDict.ContainsKey(cam.HostIp))
+                            {
+                                ConfigSetViewModel.Instance.ChnCameraDict.Add(cam.HostIp, new Dictionary<string, Camera>());
+                            }
+                            ConfigSetViewModel.Instance.ChnCameraDict[cam.HostIp][cam.Uid] = cam;
                         }
                     }
                     // Cameras whose purpose contains "belt" in any case, or 皮带, go to the belt
@@ -266,7 +268,7 @@ namespace AiVideoSystem.Logic
                 {
                     Model.Users user = new Model.Users();
                     user.Code = dr["code"].ToString();
-                    user.Name = dr["url"].ToString();
+                    user.Name = dr["name"].ToString();
                     user.Password = dr["password"].ToString();
                     user.Telephone = dr["telephone"].ToString();
                     user.Email = dr["email"].ToString();
@@ -341,10 +343,10 @@ namespace AiVideoSystem.Logic
         public List<Model.CoalWeight> GetNewCoalWeight(int id)
         {
             List<Model.CoalWeight> weights = new List<Model.CoalWeight>();
-            // With id 0 or below, the TOP 1 keyword lands after the where clause rather than after
-            // select. With a positive id, only rows newer than that id come back, newest first, so
-            // the caller can keep the highest id it has seen and poll again.
-            string sql = string.Format("select * from v_coal_weight where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "TOP 1");
+            // With id 0 or below, only the newest row comes back (TOP 1 after select). With a
+            // positive id, only rows newer than that id come back, newest first, so the caller can
+            // keep the highest id it has seen and poll again.
+            string sql = string.Format("select {1} * from v_coal_weight where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "", id > 0 ? "" : "TOP 1");
             DataTable dt = DB.Database.SelectDataTable(sql);
             if (dt != null)
             {
@@ -372,7 +374,7 @@ namespace AiVideoSystem.Logic
         public List<Model.LaserDistance> GetNewLaserDistance(int id)
         {
             List<Model.LaserDistance> ds = new List<Model.LaserDistance>();
-            string sql = string.Format("select * from v_laser_distance where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "TOP 1");
+            string sql = string.Format("select {1} * from v_laser_distance where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "", id > 0 ? "" : "TOP 1");
             DataTable dt = DB.Database.SelectDataTable(sql);
             if (dt != null)
             {
@@ -398,7 +400,7 @@ namespace AiVideoSystem.Logic
         public List<Model.PeopleCount> GetNewPeopleCount(int id)
         {
             List<Model.PeopleCount> ds = new List<Model.PeopleCount>();
-            string sql = string.Format("select * from v_people_count where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "TOP 1");
+            string sql = string.Format("select {1} * from v_people_count where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "", id > 0 ? "" : "TOP 1");
             DataTable dt = DB.Database.SelectDataTable(sql);
             if (dt != null)
             {
@@ -422,7 +424,7 @@ namespace AiVideoSystem.Logic
         public List<Model.CarPlate> GetNewCarPlate(int id)
         {
             List<Model.CarPlate> ds = new List<Model.CarPlate>();
-            string sql = string.Format("select * from v_car_plate where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "TOP 1");
+            string sql = string.Format("select {1} * from v_car_plate where status='1' {0} order by id desc", id > 0 ? "and id > " + id : "", id > 0 ? "" : "TOP 1");
             DataTable dt = DB.Database.SelectDataTable(sql);
             if (dt != null)
             {
@@ -837,7 +839,7 @@ namespace AiVideoSystem.Logic
         }
         public bool WriteCarPlate(Model.CarPlate item)
         {
-            string sql = string.Format("insert into laser_distance (status,camera,ai_code,ai_name,ai_chanel,seq,type,time,message,notice_time,is_notice,upload_time,is_upload,plate,plate_type) values('1','{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}','{10}','{11}','{12}','{13}')", SqlArgs(item.Camera, item.AiCode, item.AiName, item.AiChanel, item.Seq, item.Type, item.Time, item.Message, item.NoticeTime, item.IsNotice, item.UploadTime, item.IsUpload, item.Plate, item.PlateType));
+            string sql = string.Format("insert into car_plate (status,camera,ai_code,ai_name,ai_chanel,seq,type,time,message,notice_time,is_notice,upload_time,is_upload,plate,plate_type) values('1','{0}','{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}','{10}','{11}','{12}','{13}')", SqlArgs(item.Camera, item.AiCode, item.AiName, item.AiChanel, item.Seq, item.Type, item.Time, item.Message, item.NoticeTime, item.IsNotice, item.UploadTime, item.IsUpload, item.Plate, item.PlateType));
             try
             {
                 return DB.Database.InsertDataTable(sql);
@@ -1002,16 +1004,18 @@ namespace AiVideoSystem.Logic
                             }
                         }
                     }
-                    else
+                    else if (!ConfigSetViewModel.Instance.AnalysisLists.Exists(h => h.Ip.Equals(hostIp)))
                     {
-                        sql = string.Format("insert into aiboard (name,code,description,status,address,ip,port,user,password,chanel_count,brand) values ('{0}','{0}','{0}','1','{0}','{0}','{1}','{2}','{3}','{4}',0, HT)", SqlArgs(vc.HostIp, vc.HostPort, vc.HostUser, vc.HostPasswd));
+                        // No camera in memory here, so a host that is not yet known is added
+                        // from the row's own ai_ fields.
+                        sql = string.Format("insert into aiboard (name,code,description,status,address,ip,port,user,password,chanel_count,brand) values ('{0}','{0}','{0}','1','{0}','{0}','{1}','{2}','{3}',0,'HT')", SqlArgs(hostIp, dr["ai_port"].ToString(), dr["ai_user"].ToString(), dr["ai_passwd"].ToString()));
                         try
                         {
                             DB.Database.InsertDataTable(sql);
                         }
                         catch (Exception ex)
                         {
-                            LocalLog.LogError("更新表操作出错", "新增所有摄像头：" + vc.HostIp, ex.Message);
+                            LocalLog.LogError("更新表操作出错", "新增所有摄像头：" + hostIp, ex.Message);
                         }
                     }
                 }

@@ -38,8 +38,9 @@ namespace AiVideoSystem.Logic
             }
         }
         
-        public void GetAllAlarmLog()
+        public List<Message> GetAllAlarmLog()
         {
+            List<Message> messages = new List<Message>();
             // Status 0 marks a deleted record, so only live records are read, in insertion order.
             string query = string.Format("SELECT * FROM v_alarm_log WHERE alarm_status > 0 order by id");
             DataTable table = Database.SelectDataTable(query);
@@ -72,7 +73,9 @@ namespace AiVideoSystem.Logic
                 message.RetrunTime = row["return_time"].ToString();
                 message.Result = row["result"].ToString();
                 message.MessageInfo = row["message"].ToString();
+                messages.Add(message);
             }
+            return messages;
         }
 
         public bool GetAllAlarmLog(string time, string camera_code, string alarm_code)
@@ -138,14 +141,14 @@ namespace AiVideoSystem.Logic
                 {
                     Weight item = new Weight();
                     item.ID = row["id"].ToString();
-                    item.ID = row["code"].ToString();
-                    item.ID = row["name"].ToString();
-                    item.ID = row["chanel"].ToString();
-                    item.ID = row["time"].ToString();
-                    item.ID = row["per_volume"].ToString();
-                    item.ID = row["volume"].ToString();
-                    item.ID = row["speed"].ToString();
-                    item.ID = row["unit"].ToString();
+                    item.Code = row["code"].ToString();
+                    item.Name = row["name"].ToString();
+                    item.Chanel = row["chanel"].ToString();
+                    item.Time = row["time"].ToString();
+                    item.PerVolume = row["per_volume"].ToString();
+                    item.Volume = row["volume"].ToString();
+                    item.Speed = row["speed"].ToString();
+                    item.Unit = row["unit"].ToString();
                     _weight.Add(item);
                 }
             }
@@ -190,12 +193,12 @@ namespace AiVideoSystem.Logic
                 {
                     Disdance item = new Disdance();
                     item.ID = row["id"].ToString();
-                    item.ID = row["code"].ToString();
-                    item.ID = row["name"].ToString();
-                    item.ID = row["chanel"].ToString();
-                    item.ID = row["time"].ToString();
-                    item.ID = row["distance"].ToString();
-                    item.ID = row["unit"].ToString();
+                    item.Code = row["code"].ToString();
+                    item.Name = row["name"].ToString();
+                    item.Chanel = row["chanel"].ToString();
+                    item.Time = row["time"].ToString();
+                    item.Distance = row["distance"].ToString();
+                    item.Unit = row["unit"].ToString();
                     _disdance.Add(item);
                 }
             }

@@ -77,9 +77,9 @@ namespace AiVideoSystem.Logic
 
         public DataTable CheckWarningCount(string client, string code)
         {
-            // Matches records sent today for this client and code; the date string uses slashes
-            // and must match what style 120 produces from time.
-            string query = $"select * from message_send_history where client = '{Escape(client)}' and code = '{Escape(code)}' and convert(varchar(10),[time],120) = '{System.DateTime.Now.ToString("yyyy/MM/dd")}'";
+            // Matches records sent today for this client and code; the date string must match
+            // what style 120 produces from time (yyyy-mm-dd).
+            string query = $"select * from message_send_history where client = '{Escape(client)}' and code = '{Escape(code)}' and convert(varchar(10),[time],120) = '{System.DateTime.Now.ToString("yyyy-MM-dd")}'";
             return Database.SelectDataTable(query);
         }
 
