@@ -62,6 +62,8 @@ namespace AiVideoSystem.Tests
             List<RealAlarms> alarms = logic.QueryRealAlarms(Day(0), Day(0), host);
 
             Assert.Equal(new[] { "QUJD", "AQID" }, alarms.Select(x => x.Image));
+            // 读完图片后文件已关闭，可以独占打开
+            using (new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None)) { }
             System.IO.File.Delete(file);
         }
 

@@ -13,6 +13,11 @@ namespace AiVideoSystem.Tests
 
             Assert.NotEqual(plain, coded);
             Assert.Equal(plain, EncryptUtil.DecryptDES(coded, "YOUR_KEY"));
+
+            // 多字节字符的密钥
+            string codedWide = EncryptUtil.EncryptDES(plain, "数据库密钥");
+            Assert.NotEqual(plain, codedWide);
+            Assert.Equal(plain, EncryptUtil.DecryptDES(codedWide, "数据库密钥"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using AiVideoSystem.Common;
@@ -36,6 +37,17 @@ namespace AiVideoSystem.Tests
             Assert.False(camera.Player.CameraPTZControl(21, 0, 4));
             Assert.False(camera.Player.CameraGotoPreSet(1));
             Assert.Equal(-1, camera.Player.CameraCapturePictureEx(new byte[16], 16));
+        }
+
+        [Fact]
+        public void JsonLongerThan65535BytesGetsAnEightByteLength()
+        {
+            string json = "{\"a\":\"" + new string('x', 70000) + "\"}";
+
+            byte[] frame = JsonAnalysis.JSON2ByteArray(json);
+
+            Assert.Equal(new byte[] { 0x81, 0x7F, 0, 0, 0, 0, 0, 0x01, 0x11, 0x78 }, frame.Take(10));
+            Assert.Equal(json, System.Text.Encoding.UTF8.GetString(frame, 10, frame.Length - 10));
         }
 
         [Fact]

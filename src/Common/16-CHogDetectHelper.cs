@@ -35,7 +35,7 @@ namespace AiVideoSystem.Common
                 outObject[i].Score = -1;
                 outObject[i].ClassId = -1;
             }
-            Mat sobel = new Mat();
+            using Mat sobel = new Mat();
             CvInvoke.Sobel(image, sobel, DepthType.Default, 1, 0);
 
             for (int i = 0; i < sampleTypes; i++)
@@ -101,7 +101,7 @@ namespace AiVideoSystem.Common
             // score -1.
             double maxScore = 0;
 
-            Mat sobel = new Mat();
+            using Mat sobel = new Mat();
             CvInvoke.Sobel(image, sobel, DepthType.Default, 1, 0);
 
             for (int i = 0; i < sampleTypes; i++)
@@ -276,14 +276,17 @@ namespace AiVideoSystem.Common
                         sampleList[similarType] = new sampleInfo("", similarType + 1, "");
                     }
                     hogs[similarType] = new HOGDescriptor();
-                    // The result is ignored, so a failed descriptor leaves a null entry, and the
-                    // method still returns true.
-                    _initHogDetect(xmlFileName, out hogs[similarType]);
+                    // A failed descriptor leaves a null entry, so the whole init reports failure.
+                    if (!_initHogDetect(xmlFileName, out hogs[similarType]))
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)
             {
                 LogError("初始化HOG算子", "样本组=" + num.ToString(), ex.Message);
+                return false;
             }
 
             return true;

@@ -93,11 +93,11 @@ namespace AiVideoSystem.Common
         {
             // 将文件读入到流中
 
-            FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 
             // 创建Reader
 
-            BinaryReader br = new BinaryReader(fs);
+            using BinaryReader br = new BinaryReader(fs);
 
             FileInfo f = new FileInfo(fileName);
 
@@ -131,7 +131,7 @@ namespace AiVideoSystem.Common
         }
         public static FileStream EncodeJpeg(string srcName,string dstName)
         {
-            var bmp = new Bitmap(srcName);
+            using var bmp = new Bitmap(srcName);
             BitmapImage png = new BitmapImage();
             FileStream newFile = null;
             using (var ms = new MemoryStream())
@@ -224,7 +224,11 @@ namespace AiVideoSystem.Common
 
                         eParam.Dispose();
                         EParameter.Dispose();
-                        return Image.FromStream(msOld);
+                        // 复制一份，返回的图片不依赖随后释放的流
+                        using (Image ig = Image.FromStream(msOld))
+                        {
+                            return new Bitmap(ig);
+                        }
                     }
                 }
             }

@@ -116,7 +116,7 @@ namespace AiVideoSystem.Model
 						values[1], values[2], values[3], values[4], values[5], values[6], values[7]);
 					break;
 				case "SetNetworkParam":
-					body = string.Format("\"devId\":\"{0}\",\"ip1\":\"{1}\",\"ip2\":\"{2}\",\"netmask \":\"{3}\",\"gateway\":\"{4}\",\"dns\":\"{5}\"",
+					body = string.Format("\"devId\":\"{0}\",\"ip1\":\"{1}\",\"ip2\":\"{2}\",\"netmask\":\"{3}\",\"gateway\":\"{4}\",\"dns\":\"{5}\"",
 						values[1], values[2], values[3], values[4], values[5], values[6]);
 					break;
 				case "SetRealTimeImage":

@@ -31,6 +31,7 @@ namespace AiVideoSystem.Model
             catch(Exception ex)
             {
                 Core.IO.LocalLog.LogError("HTTP操作", "登陆", ex.Message);
+                httpClient.Dispose();
                 return returnValue;
             }
             httpClient.Dispose();
@@ -58,6 +59,7 @@ namespace AiVideoSystem.Model
             catch (Exception ex)
             {
                 Core.IO.LocalLog.LogError("HTTP操作", "GET发送", ex.Message);
+                httpClient.Dispose();
                 return returnValue;
             }
             httpClient.Dispose();

@@ -144,13 +144,12 @@ namespace AiVideoSystem.Model
                             }
                         }
                         ViewModel.ConfigSetViewModel.Instance.HoldCameras.Add(cam);
-                        // CheckIndex maps a camera code to its zero-based config slot (HoldCamera3
-                        // gives 2). It is not the position in HoldCameras, so the two differ once
-                        // an earlier entry has been skipped. If a code repeats, the first slot is
-                        // kept.
+                        // CheckIndex maps a camera code to its position in HoldCameras, which is
+                        // what its users index, even when an earlier entry has been skipped. If a
+                        // code repeats, the first position is kept.
                         if (!ViewModel.ConfigSetViewModel.Instance.CheckIndex.ContainsKey(cam.Code))
                         {
-                            ViewModel.ConfigSetViewModel.Instance.CheckIndex.Add(cam.Code, i - 1);
+                            ViewModel.ConfigSetViewModel.Instance.CheckIndex.Add(cam.Code, ViewModel.ConfigSetViewModel.Instance.HoldCameras.Count - 1);
                         }
                         // Cameras are grouped by analysis host IP. The first camera on a host
                         // creates both the channel dictionary and a HoldAnalysis entry. Later
@@ -206,9 +205,9 @@ namespace AiVideoSystem.Model
             ViewModel.ConfigSetViewModel.Instance.LastCameraCount = ViewModel.ConfigSetViewModel.Instance.HoldCameraCount;
             ViewModel.ConfigSetViewModel.Instance.PositionCameras.Clear();
             i = 1;
-            // Keys run from Hold1 to Hold{HoldCount}. A missing key becomes an empty string.
-            // Entries that fail to parse are logged and skipped, so PositionCameras can be shorter
-            // than HoldCount.
+            // Keys run from Hold1 to Hold{HoldCount}. A missing key becomes an empty string, which
+            // reads as null. Entries that fail to parse are logged and kept as null too, so each
+            // position keeps its slot and PositionCameras has HoldCount entries.
             for (; i <= ViewModel.ConfigSetViewModel.Instance.HoldCount; i++)
             {
                 string key = "Hold" + i.ToString();
@@ -223,6 +222,7 @@ namespace AiVideoSystem.Model
                     catch (Exception ex)
                     {
                         LocalLog.LogError("参数载入", "读取护帮信息错误", ex.Message);
+                        ViewModel.ConfigSetViewModel.Instance.PositionCameras.Add(null);
                     }
                 }
             }
@@ -399,12 +399,16 @@ namespace AiVideoSystem.Model
                     appSettingSection.Settings.Remove(key);
                 }
             }
-            // In the same way, HoldCameras needs at least HoldCameraCount entries.
+            // Entries skipped at load leave HoldCameras shorter than HoldCameraCount; the keys past
+            // its end are removed, so the next load reads the same list.
             for (int i = 1; i <= ViewModel.ConfigSetViewModel.Instance.HoldCameraCount; i++)
             {
                 string key = "HoldCamera" + i.ToString();
                 appSettingSection.Settings.Remove(key);
-                appSettingSection.Settings.Add(key, Newtonsoft.Json.JsonConvert.SerializeObject(ViewModel.ConfigSetViewModel.Instance.HoldCameras[i - 1]));
+                if (i <= ViewModel.ConfigSetViewModel.Instance.HoldCameras.Count)
+                {
+                    appSettingSection.Settings.Add(key, Newtonsoft.Json.JsonConvert.SerializeObject(ViewModel.ConfigSetViewModel.Instance.HoldCameras[i - 1]));
+                }
             }
             if (ViewModel.ConfigSetViewModel.Instance.LastCameraCount > ViewModel.ConfigSetViewModel.Instance.HoldCameraCount)
             {

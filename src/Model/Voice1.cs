@@ -54,8 +54,9 @@ namespace AiVideoSystem.Model
 
         public static void CollectAndSendAudio(Camera camera)
         {
-            // This delegate is handed to native code as the data callback.
-            OutputCapturedData fOutputCaptureData = new OutputCapturedData(AudioPlay);
+            // This delegate is handed to native code as the data callback. It is kept in a static
+            // field so it is not collected while the capture still calls it.
+            fOutputCaptureData = new OutputCapturedData(AudioPlay);
             // The handle is kept in m_Handle so AudioStop stops the same capture. A later call
             // overwrites it.
             m_Handle = SDAudioCapture_New();
@@ -102,5 +103,6 @@ namespace AiVideoSystem.Model
         };
 
         static System.IntPtr m_Handle = default(System.IntPtr);
+        static OutputCapturedData fOutputCaptureData;
     }
 }

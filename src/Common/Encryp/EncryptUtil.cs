@@ -21,7 +21,7 @@ namespace AiVideoSystem.Common.Encryp
             {
                 encryptKey = encryptKey.Length > 8 ? encryptKey.Substring(0, 8) : encryptKey.PadLeft(8, '0');
 
-                byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey);
+                byte[] rgbKey = Encoding.UTF8.GetBytes(encryptKey).Take(8).ToArray();//DES 密钥为 8 字节，多字节字符的密钥只取前 8 字节
                 byte[] rgbIV = Keys;
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(encryptString);
                 System.Security.Cryptography.DESCryptoServiceProvider dCSP = new System.Security.Cryptography.DESCryptoServiceProvider();
@@ -50,7 +50,7 @@ namespace AiVideoSystem.Common.Encryp
             try
             {
                 decryptKey = decryptKey.Length > 8 ? decryptKey.Substring(0, 8) : decryptKey.PadLeft(8, '0');
-                byte[] rgbKey = Encoding.UTF8.GetBytes(decryptKey);
+                byte[] rgbKey = Encoding.UTF8.GetBytes(decryptKey).Take(8).ToArray();//DES 密钥为 8 字节，多字节字符的密钥只取前 8 字节
                 byte[] rgbIV = Keys;
                 byte[] inputByteArray = Convert.FromBase64String(decryptString);
                 System.Security.Cryptography.DESCryptoServiceProvider DCSP = new System.Security.Cryptography.DESCryptoServiceProvider();
