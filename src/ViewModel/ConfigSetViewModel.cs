@@ -73,6 +73,7 @@ namespace AiVideoSystem.ViewModel
         private bool _isautopreset = false;
         private int _frontnum = -1;
         private int _frontstatus = 2;
+        private string _frontcolor = "Red";
         private string _frontip = string.Empty;
         private double _frontholdvidewWidth = 0;
         public double FrontHoldVideoHeight = 0;
@@ -85,6 +86,7 @@ namespace AiVideoSystem.ViewModel
         private int _backnum = -1;
         private string _backip = string.Empty;
         private int _backstatus = 2;
+        private string _backcolor = "Red";
         public bool IsCheckBack = true;
         private int _frontcamera = -1;
         private int _reserveposition = 5;
@@ -376,8 +378,11 @@ namespace AiVideoSystem.ViewModel
                     // Messages are prepended, so the newest text is at the start. Once a log
                     // passes 4096 characters, only its first 1024 characters are kept. For
                     // example, a 4100-character log drops back to its 1024 newest characters.
-                    if (DataSenderMsg.Length > 4096) { DataSenderMsg = DataSenderMsg.Substring(0, 1024); }
-                    if (DataReciveMsg.Length > 4096) { DataReciveMsg = DataReciveMsg.Substring(0, 1024); }
+                    lock (msgLock)
+                    {
+                        if (DataSenderMsg.Length > 4096) { DataSenderMsg = DataSenderMsg.Substring(0, 1024); }
+                        if (DataReciveMsg.Length > 4096) { DataReciveMsg = DataReciveMsg.Substring(0, 1024); }
+                    }
                 }
             });
 
@@ -751,6 +756,8 @@ namespace AiVideoSystem.ViewModel
             set
             {
                 SetProperty(ref _frontstatus, value);
+                // FrontColor follows the status, so a change of colour is announced as well.
+                SetProperty(ref _frontcolor, FrontColor, "FrontColor");
             }
         }
 
@@ -850,6 +857,7 @@ namespace AiVideoSystem.ViewModel
             set
             {
                 SetProperty(ref _backstatus, value);
+                SetProperty(ref _backcolor, BackColor, "BackColor");
             }
         }
 
@@ -1746,19 +1754,22 @@ namespace AiVideoSystem.ViewModel
         public Dictionary<System.Windows.Forms.PictureBox, string> PicturePlayList = new Dictionary<System.Windows.Forms.PictureBox, string>();
         public Dictionary<int, PlayParam> HandlePlayList = new Dictionary<int, PlayParam>();
 
+        // 发送、接收日志的读改写在此锁内进行
+        private readonly object msgLock = new object();
+
         public void ShownDataSendMsg(string msg, int level = 100)
         {
             // The default level of 100 passes unless LogLevel is above 100. Raising LogLevel hides
             // lower-level messages. New entries are prepended, newest first, with "\r" as the
             // separator. The clock thread trims this log.
-            if (level >= LogLevel) { DataSenderMsg = DateTime.Now.ToString() + "\t" + msg + "\r" + DataSenderMsg; }
+            lock (msgLock) { if (level >= LogLevel) { DataSenderMsg = DateTime.Now.ToString() + "\t" + msg + "\r" + DataSenderMsg; } }
         }
 
         public void ShownDataReciveMsg(string msg, int level = 100)
         {
             // Same level filter and newest-first order as the send log. The clock thread also
             // trims this log.
-            if (level >= LogLevel) { DataReciveMsg = DateTime.Now.ToString() + "\t" + msg + "\r" + DataReciveMsg; }
+            lock (msgLock) { if (level >= LogLevel) { DataReciveMsg = DateTime.Now.ToString() + "\t" + msg + "\r" + DataReciveMsg; } }
         }
 
         public void ShownUploadMsg(string msg, int level = 100)

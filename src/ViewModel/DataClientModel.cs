@@ -3,6 +3,7 @@ using System.Threading;
 using WebSocket4Net;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Text;
 using Newtonsoft.Json;
 using System.IO;
@@ -21,7 +22,8 @@ namespace AiVideoSystem.ViewModel
     class DataClientModel
     {
         Encoding gb2312 = Encoding.GetEncoding("gb2312");
-        Dictionary<WebSocket, AnalysisHost> SocketHostDict = new Dictionary<WebSocket, AnalysisHost>();  //WebSocket与ip的对象映射，以websocket为关键栈
+        //WebSocket与ip的对象映射，以websocket为关键栈；重连线程、连接事件和线程池同时读写，用并发字典
+        ConcurrentDictionary<WebSocket, AnalysisHost> SocketHostDict = new ConcurrentDictionary<WebSocket, AnalysisHost>();
         AiLogic logic = new AiLogic();
         public bool IsRunning = false;
         /// <summary>
@@ -31,18 +33,23 @@ namespace AiVideoSystem.ViewModel
         int ExternLen = 8192;   //音频包16K，接收完一帧16K数据，会在数据末尾发送一个8K长度的0数据，表示该帧数据发送完毕。正常图片数据不会这样发送。
 
         /// <summary>
-        /// The loop runs for the life of the process on a background thread. Every 30 seconds it
-        /// retries each configured host that answers ping and has no open socket, so a closed
-        /// connection is rebuilt on the next pass.
+        /// The loop runs on a background thread until ReciveStop, or until a later start replaces
+        /// it. Every 30 seconds it retries each configured host that answers ping and has no open
+        /// socket, so a closed connection is rebuilt on the next pass. A start while running does
+        /// nothing.
         /// </summary>
         public void ReciveStart()
         {
+            if (IsRunning)
+            {
+                return;
+            }
             IsRunning = true;
             SocketHostDict.Clear();   // 开启时，重置连接
             LocalLog.LogDebug("ReciveStart", "分析装置数量", "state=" + ConfigSetViewModel.Instance.AnalysisLists.Count.ToString());
             ThreadStart ListenSocket = delegate
             {
-                while (true) ////如果还没有建立连接，则30s后重新尝试建立连接
+                while (IsRunning && listenThread == Thread.CurrentThread) ////如果还没有建立连接，则30s后重新尝试建立连接
                 {
                     for (int i = 0; i < ConfigSetViewModel.Instance.AnalysisLists.Count; i++)
                     {
@@ -66,7 +73,7 @@ namespace AiVideoSystem.ViewModel
                                 {
                                     continue;  // 不需要重新连接
                                 }
-                                SocketHostDict.Remove(host.WebSocket);
+                                SocketHostDict.TryRemove(host.WebSocket, out _);
                             }
                         }
                         ListeningDetection(ref host);
@@ -74,24 +81,26 @@ namespace AiVideoSystem.ViewModel
                     System.Threading.Thread.Sleep(30000);   //30s发送一次连接
                 }
             };
-            Thread myThread = new Thread(ListenSocket) { IsBackground = true };
-            myThread.Start();
+            listenThread = new Thread(ListenSocket) { IsBackground = true };
+            listenThread.Start();
         }
+        Thread listenThread;
 
         /// <summary>
-        /// Setting IsRunning to false does not stop the reconnect thread in ReciveStart. Only the
-        /// sockets in the map are closed here.
+        /// Clearing IsRunning ends the reconnect thread of ReciveStart after its current pass, and
+        /// the sockets in the map are closed here.
         /// </summary>
         public void ReciveStop()
         {
             IsRunning = false;
-            // Close can raise Closed, which removes the entry from this map while it is being
-            // enumerated. The map is cleared afterwards in any case.
+            // Close can raise Closed, which removes the entry from this map; Keys is a copy, so the
+            // loop goes on over every socket. The map is cleared afterwards in any case.
             foreach (var websocket in SocketHostDict.Keys)
             {
                 var setAlarm = new SetAlarmInfo();
                 setAlarm.body = new SetAlarmInfoBody();
-                foreach (var item in SocketHostDict[websocket].ChnInfo)
+                // ZA/YY hosts never get a channel list
+                foreach (var item in SocketHostDict[websocket].ChnInfo ?? new List<ChnInfo>())
                 {
                     if (item.enable == 1)
                     {
@@ -176,7 +185,7 @@ namespace AiVideoSystem.ViewModel
                     // message.
                     if (!SocketHostDict.ContainsKey(host.WebSocket))
                     {
-                        SocketHostDict.Add(host.WebSocket, host);
+                        SocketHostDict.TryAdd(host.WebSocket, host);
                         host.LocalPort = ((IPEndPoint)host.WebSocket.LocalEndPoint).Port;  //保存本地端口
                         LocalLog.LogDebug("连接分析主机", "已经连接[" + SocketHostDict.Count( ).ToString() + "]个", destUrl);
                     }
@@ -386,7 +395,7 @@ namespace AiVideoSystem.ViewModel
                     LocalLog.LogDebug("客户方数据接收", "连接错误", SocketHostDict[websocket].Ip + "WebSocket错误!");
                     LocalLog.LogDebug("客户方数据接收", "错误时仍在连接1", "[" + SocketHostDict.Count().ToString() + "]个");
                     SocketHostDict[websocket].isOnline = false;
-                    SocketHostDict.Remove(websocket);
+                    SocketHostDict.TryRemove(websocket, out _);
                     websocket.Close();
                 }
                 else
@@ -415,7 +424,7 @@ namespace AiVideoSystem.ViewModel
                     LocalLog.LogDebug("客户方数据接收", "连接关闭", SocketHostDict[websocket].Ip + "WebSocket已关闭!");
                     LocalLog.LogDebug("客户方数据接收", "关闭时仍在连接1", "[" + SocketHostDict.Count().ToString() + "]个");
                     SocketHostDict[websocket].isOnline = false;
-                    SocketHostDict.Remove(websocket);
+                    SocketHostDict.TryRemove(websocket, out _);
                 }
                 else
                 {
@@ -664,12 +673,12 @@ namespace AiVideoSystem.ViewModel
             target.Time = DateTime.Now.ToString();
             target.Message = message;
             target.AiCode = ip;
-            // The received values are read first, then the channel, sequence and plate fields are
-            // cleared before the record is written.
-            target.AiChanel = "";
-            target.Seq = "";
-            target.Plate = "";
-            target.PlateType = "";
+            // The received channel, sequence and plate fields are kept; only missing ones are
+            // written as empty text.
+            target.AiChanel = target.AiChanel ?? "";
+            target.Seq = target.Seq ?? "";
+            target.Plate = target.Plate ?? "";
+            target.PlateType = target.PlateType ?? "";
             ConfigSetViewModel.Instance.ShownDataSendMsg("车牌识别结果[" + JsonConvert.SerializeObject(target) + "]", (int)TipColor.Blue);
             logic.WriteCarPlate(target);
         }
@@ -753,9 +762,12 @@ namespace AiVideoSystem.ViewModel
                         LocalLog.LogDebug("count = " + ConfigSetViewModel.Instance.AlarmsList.Count().ToString(), "ip="+ (ConfigSetViewModel.Instance.AlarmsList.Count > 0 ? ConfigSetViewModel.Instance.AlarmsList[0].Camera : "null"), SocketHostDict[websocket].Ip);
                         // Decoding the image and saving it takes time, so it runs on the thread
                         // pool and the receive callback returns at once.
+                        // The host IP is read now: the socket may be gone from the map by the time the
+                        // pool runs the work item.
+                        string hostIp = SocketHostDict[websocket].Ip;
                         ThreadPool.QueueUserWorkItem(o => 
                         { 
-                            RealAlarmPorcessZA(SocketHostDict[websocket].Ip, e.Message);   
+                            RealAlarmPorcessZA(hostIp, e.Message);   
                         });
                     }
                 }
@@ -1128,7 +1140,7 @@ namespace AiVideoSystem.ViewModel
                             if (ConfigSetViewModel.Instance.LastCamera1 != null && camera.Ip.Equals(ConfigSetViewModel.Instance.LastCamera1.Ip))
                             {
                                 ConfigSetViewModel.Instance.AlarmPositionList1.Clear();
-                                foreach (var item in alarm.boxes)
+                                foreach (var item in alarm.boxes ?? new List<AlarmBoxes>())
                                 {
                                     var box = new RectangleFrame();
                                     box.X = (int)(item.x * ConfigSetViewModel.Instance.AlarmVideoWidth);
@@ -1146,7 +1158,7 @@ namespace AiVideoSystem.ViewModel
                             if (ConfigSetViewModel.Instance.LoopCameara != null && camera.Ip.Equals(ConfigSetViewModel.Instance.LoopCameara.Ip))
                             {
                                 ConfigSetViewModel.Instance.AlarmPositionList2.Clear();
-                                foreach (var item in alarm.boxes)
+                                foreach (var item in alarm.boxes ?? new List<AlarmBoxes>())
                                 {
                                     var box = new RectangleFrame();
                                     box.X = (int)(item.x * ConfigSetViewModel.Instance.AlarmVideoWidth);

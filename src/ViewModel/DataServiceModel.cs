@@ -726,7 +726,7 @@ namespace AiVideoSystem.ViewModel
                         ca.body.time = alarm.Time;
                         ca.body.alarmDescribe = alarm.AlarmDesc;
                         LocalLog.LogDebug("数据发送", "发送报警", JsonConvert.SerializeObject(ca));
-                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict)
+                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict.ToArray())  //副本：客户端可能同时加入或断开
                         {
                             if (stype.Value.Contains("ALARM"))
                             {
@@ -779,7 +779,7 @@ namespace AiVideoSystem.ViewModel
                         ca.body.beltTs= Convert.ToInt64(alarm.VolumeTs);
                         ca.body.beltSpd = (float)Convert.ToDouble(alarm.Speed);
                         LocalLog.LogDebug("数据发送", "发送重量", JsonConvert.SerializeObject(ca));
-                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict)
+                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict.ToArray())  //副本：客户端可能同时加入或断开
                         {
                             if (stype.Value.Contains("COAL"))
                             {
@@ -825,7 +825,7 @@ namespace AiVideoSystem.ViewModel
                         ca.body.distance = alarm.Distance;
                         ca.body.unit = alarm.Unit;
                         LocalLog.LogDebug("数据发送", "发送距离", JsonConvert.SerializeObject(ca));
-                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict)
+                        foreach (var stype in ConfigSetViewModel.Instance.SocketTypeDict.ToArray())  //副本：客户端可能同时加入或断开
                         {
                             if (stype.Value.Contains("LASER"))
                             {
@@ -1025,7 +1025,9 @@ namespace AiVideoSystem.ViewModel
                                 }
                                 ra.Picture = @"alarm/" + ra.ImageId;
                                 Emgu.CV.Mat mat = new Emgu.CV.Mat();
-                                ra.Image = ConfigSetViewModel.Instance.UcFrontPlayer.CapturePicture(ra.Picture, out mat);
+                                // The picture comes from the player of the alarm's channel, the same choice as ImageId.
+                                var player = ConfigSetViewModel.Instance.UcFrontPlayer != null && curFChannel == result.body.chn ? ConfigSetViewModel.Instance.UcFrontPlayer : ConfigSetViewModel.Instance.UcBackPlayer;
+                                ra.Image = player == null ? "" : player.CapturePicture(ra.Picture, out mat);
                                 bool bo = AL.WriteRealAlarm(ra);
                                 ms += "发送报警;";
                                 ConfigSetViewModel.Instance.AlarmsList.Add(ra);

@@ -67,6 +67,9 @@ namespace AiVideoSystem.ViewModel
                 catch (Exception ex)
                 {
                     LocalLog.LogError("电子封条服务", "电子封条搜索", ex.Message);
+                    //上传线程已结束，状态和消息随之改为停止
+                    ConfigSetViewModel.Instance.IsUploading = false;
+                    ConfigSetViewModel.Instance.ShownUploadMsg("上传服务出错已停止：" + ex.Message, 100);
                 }
             });
             Thread myThread = new Thread(threadstart);

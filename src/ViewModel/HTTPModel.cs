@@ -22,7 +22,7 @@ namespace AiVideoSystem.ViewModel
             string url = string.Format("HTTP://{0}:{1}/auth/oauth/token",
                 ConfigSetViewModel.Instance.UploadServer,
                 ConfigSetViewModel.Instance.UploadPort);
-            string data = string.Format("/auth/oauth/token?username={0}&password={1}&grand_type=password&scope=server&encrypt=SM2",
+            string data = string.Format("/auth/oauth/token?username={0}&password={1}&grant_type=password&scope=server&encrypt=SM2",
                     ConfigSetViewModel.Instance.UploadUser,
                     ConfigSetViewModel.Instance.UploadPasswd);
             var res = HttpSend(url, data, "GET");
@@ -109,17 +109,22 @@ namespace AiVideoSystem.ViewModel
         private static string HttpSend(string url, string data, string type)
         {
             byte[] mybyte = Encoding.UTF8.GetBytes(data);
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(new Uri(url));
+            // GET 不能带请求体：数据中的查询参数接在地址后
+            bool isGet = type.Equals("GET");
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(new Uri(isGet && data.Contains("?") ? url + data.Substring(data.IndexOf('?')) : url));
             webRequest.Method = type;
-            webRequest.ContentType = "application/x-www-form-urlencoded";
-            webRequest.ContentLength = mybyte.Length;
+            if (!isGet)
+            {
+                webRequest.ContentType = "application/x-www-form-urlencoded";
+                webRequest.ContentLength = mybyte.Length;
 
-            Stream newStream = webRequest.GetRequestStream();
-            newStream.Write(mybyte, 0, mybyte.Length);
-            newStream.Close();
+                Stream newStream = webRequest.GetRequestStream();
+                newStream.Write(mybyte, 0, mybyte.Length);
+                newStream.Close();
+            }
 
-            HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
-            StreamReader sr = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
+            using HttpWebResponse httpWebResponse = (HttpWebResponse)webRequest.GetResponse();
+            using StreamReader sr = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8);
             string strRet = sr.ReadToEnd();
 
             return strRet;

@@ -191,8 +191,9 @@ namespace AiVideoSystem.ViewModel
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        LocalLog.LogError("摄像头状态检测", "清理数据或检测摄像头出错", ex.Message);
                     }
                     System.Threading.Thread.Sleep(60000);
                     if (GCCount++ >= 120)  //2个小时
