@@ -251,6 +251,7 @@ namespace AiVideoSystem.View
             var cam = (Camera)dgData.SelectedItem;
             if (cam != null)
             {
+                bool wasChecked = cam.IsChecked == true;
                 // Clears the checks in both lists so that at most one camera is checked across the
                 // general and belt views.
                 foreach (Camera o in ConfigSetViewModel.Instance.CameraList)
@@ -263,7 +264,7 @@ namespace AiVideoSystem.View
                 }
                 // Toggles the check so that clicking an already checked camera unchecks it.
                 // CurrentCamera is still set to that camera afterwards.
-                cam.IsChecked = cam.IsChecked == true ? false : true;
+                cam.IsChecked = !wasChecked;
             }
             // When nothing is selected, this sets CurrentCamera to null, so a later edit shows the
             // "no camera selected" prompt.
@@ -275,6 +276,7 @@ namespace AiVideoSystem.View
             Camera cam = (Camera)dgData.SelectedItem;
             if (cam != null)
             {
+                bool wasChecked = cam.IsChecked == true;
                 foreach (Camera o in ConfigSetViewModel.Instance.CameraList)
                 {
                     o.IsChecked = false;
@@ -283,7 +285,7 @@ namespace AiVideoSystem.View
                 {
                     o.IsChecked = false;
                 }
-                cam.IsChecked = cam.IsChecked == true ? false : true;
+                cam.IsChecked = !wasChecked;
             }
             ConfigSetViewModel.Instance.CurrentCamera = cam;
         }

@@ -356,6 +356,10 @@ namespace AiVideoSystem
                 int count = 0;
                 while ((thisline = myReader.ReadLine()) != null)
                 {
+                    if (thisline.Length == 0)
+                    {
+                        continue;
+                    }
                     string[] arrStr = Translate(thisline, ",");
                     AnalysisHost ah = new AnalysisHost();
                     ah.Code = arrStr[0];
@@ -433,7 +437,10 @@ namespace AiVideoSystem
                 ConfigSetViewModel.Instance.CameraList.Clear();
                 while ((thisline = myReader.ReadLine()) != null)
                 {
-
+                    if (thisline.Length == 0)
+                    {
+                        continue;
+                    }
                     string[] arrStr = Translate(thisline, ",");
                     Camera c = new Camera();
                     c.Code = arrStr[0];

@@ -36,8 +36,8 @@ namespace AiVideoSystem.View
                     case "gridQuery":
                         // One day is added so the end date is inclusive: an end of today becomes
                         // tomorrow's date, and entries logged at any time today still match.
-                        // SelectedDate.Value throws if the end picker is cleared.
-                        DateTime dtEnd = dpEnd.SelectedDate.Value.AddDays(1);
+                        // A cleared end picker counts as today.
+                        DateTime dtEnd = (dpEnd.SelectedDate ?? DateTime.Today).AddDays(1);
                         dgData.ItemsSource = LogLogic.QueryOperatorLog(dpStart.Text, dtEnd.ToShortDateString(), cbOperateName.Text, "", "");
                         break;
                     case "gridReturn":

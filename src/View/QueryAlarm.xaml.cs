@@ -98,12 +98,14 @@ namespace AiVideoSystem
                                 try
                                 {
                                     // The image is decoded again on every tick, so boxes are drawn
-                                    // on a fresh copy and do not stack up over redraws.
+                                    // on a fresh copy and do not stack up over redraws. The copy it
+                                    // replaces is released once the new one is shown.
+                                    System.Drawing.Bitmap lastBmp = showBmp;
                                     showBmp = PictureProcess.decodeBase64ToImage(tempAlarm.Image);
                                     if (showBmp != null)
                                     {
-                                        System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Red, 3);
-                                        System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(showBmp);
+                                        using System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Red, 3);
+                                        using System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(showBmp);
                                         // Alarms of type "ZA" keep their boxes inside Message as
                                         // JSON; all other types keep them in Boxes.
                                         if (tempAlarm.Type.Equals("ZA"))
@@ -166,6 +168,10 @@ namespace AiVideoSystem
                                         }
                                         alarmPic.Visible = true;
                                         alarmPic.Image = showBmp;
+                                        if (lastBmp != null)
+                                        {
+                                            lastBmp.Dispose();
+                                        }
                                         textShowResult.Text = "";
                                     }
                                     else
@@ -220,9 +226,9 @@ namespace AiVideoSystem
                         isQuerying = true;
                         ThreadStart startquery = new ThreadStart(() =>
                          {
-                             // The worker thread only hands the whole query to the UI thread at
-                             // SystemIdle priority, so the query and the sleep below run on the UI
-                             // thread.
+                             // The worker thread hands the query to the UI thread at SystemIdle
+                             // priority, then waits on its own thread and hands over the result
+                             // text, so the window and the progress counter keep running.
                              Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle, new Action(() =>
                              {
                                  switch (cbAlarmType.SelectedValue as string)
@@ -261,14 +267,17 @@ namespace AiVideoSystem
                                          dgData.ItemsSource = logic.QueryRealAlarms(dpStart.Text, dpEnd.Text, cbAnalysisHost.Text.Equals("全部") ? "" : cbAnalysisHost.Text);
                                          break;
                                  }
-                                 // Ten one-second sleeps on the UI thread hold every query result
-                                 // for at least 10 s before the count is announced.
-                                 int i = 10;
-                                 while (i > 0)
-                                 {
-                                     Thread.Sleep(1000);
-                                     i--;
-                                 }
+                             }));
+                             // Ten one-second sleeps on this worker thread hold every query result
+                             // for at least 10 s before the count is announced.
+                             int i = 10;
+                             while (i > 0)
+                             {
+                                 Thread.Sleep(1000);
+                                 i--;
+                             }
+                             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle, new Action(() =>
+                             {
                                  // This cast assumes QueryRealAlarms returns List<RealAlarms>; any
                                  // other type throws here.
                                  Voice.Speaking("查询到" + ((List<RealAlarms>)dgData.ItemsSource).Count.ToString() + "条记录");

@@ -63,9 +63,9 @@ namespace AiVideoSystem
                               int day = DateTime.Now.Day;
                               int month = DateTime.Now.Month;
                               int year = DateTime.Now.Year;
-                              // Today's total is queried from now up to the same time tomorrow.
-                              // The empty host string means all hosts.
-                              List<CoalWeight> lst = logic.QueryCoalWeightByDay(DateTime.Now.ToString(), DateTime.Now.AddDays(1).ToString(), "");
+                              // Today's total covers the whole of today, from midnight on. The
+                              // empty host string means all hosts.
+                              List<CoalWeight> lst = logic.QueryCoalWeightByDay(DateTime.Now.ToShortDateString(), DateTime.Now.ToShortDateString(), "");
                               tbDayWeight.Text = (lst.Count > 0 ? lst[0].Volume : "0.00") + " 吨";
                               // The month total runs from the first of the current month up to
                               // now. The year total below does the same from 1 January.
@@ -119,11 +119,11 @@ namespace AiVideoSystem
                                         string dt = dpStart.Text;
 
                                         // Months are stepped from the start date itself, and the
-                                        // loop continues while the date is before one month past
-                                        // the end date, so the end date's month is always
-                                        // included. Start 15 Jan to end 3 Mar gives Jan, Feb and
-                                        // Mar.
-                                        while (Convert.ToDateTime(dt).CompareTo(Convert.ToDateTime(dpEnd.Text).AddMonths(1)) < 0)
+                                        // loop continues while the first day of the date's month
+                                        // is not after the end date, so the end date's month is the
+                                        // last one. Start 15 Jan to end 3 Mar, or 1 Jan to 31 Mar,
+                                        // gives Jan, Feb and Mar.
+                                        while (Convert.ToDateTime(dt).AddDays(1 - Convert.ToDateTime(dt).Day) <= Convert.ToDateTime(dpEnd.Text))
                                         {
                                             double weight = 0;
                                             // Cutting at the last slash removes the day, so
@@ -131,11 +131,9 @@ namespace AiVideoSystem
                                             string t = dt.Substring(0, dt.LastIndexOf("/"));
                                             foreach (CoalWeight cw in list)
                                             {
-                                                // Contains rather than Equals is used, so a month
-                                                // string such as 2016/1 also matches within 2016/10,
-                                                // 2016/11 and 2016/12. The first matching row in
-                                                // list order wins.
-                                                if (t.Contains(cw.Time.Replace("-0", "/")))
+                                                // The database month 2016-01 becomes 2016/1 and
+                                                // 2016-10 becomes 2016/10, compared whole with the key.
+                                                if (t.Equals(cw.Time.Replace("-0", "/").Replace("-", "/")))
                                                 {
                                                     weight = Convert.ToDouble(cw.Volume);
                                                     break;

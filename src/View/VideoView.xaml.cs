@@ -124,26 +124,27 @@ namespace AiVideoSystem.View
             cbDataType.SelectedIndex = 0;
             cbFilePlayMode.IsEnabled = false;
 
-            // Alarm poller. Once a second it compares AlarmsList.Count with the last count it saw.
-            // When the list has grown, it posts one UI update that shifts slot 1 into slot 2 and
-            // draws the newest alarm into slot 1. Alarms that arrived between polls are not shown
+            // Alarm poller. Once a second it compares the newest entry of AlarmsList with the last
+            // one it saw. When a new one has come, it posts one UI update that shifts slot 1 into
+            // slot 2 and draws that alarm into slot 1. Alarms that arrived between polls are not shown
             // one by one; only the last entry reaches the panel.
             ThreadStart childref = new ThreadStart(() =>
             {
-                // The starting count is taken when the page is built, so alarms already in the
+                // The newest entry is taken when the page is built, so alarms already in the
                 // list are never drawn, only ones added later.
-                int current = ConfigSetViewModel.Instance.AlarmsList.Count;
+                RealAlarms current = ConfigSetViewModel.Instance.AlarmsList.LastOrDefault();
                 while (true)
                 {
-                    if (ConfigSetViewModel.Instance.AlarmsList.Count > current)
+                    // The newest entry is compared, not the count, which stays at the cap of 100
+                    // once the list is full. It is recorded here, before the update is posted, so
+                    // a later poll does not queue the same alarm again.
+                    RealAlarms alarm = ConfigSetViewModel.Instance.AlarmsList.LastOrDefault();
+                    if (alarm != null && alarm != current)
                     {
-                        // The update runs at SystemIdle priority, and current is only advanced
-                        // inside it. Until the UI thread gets to it, later polls still see Count >
-                        // current and can queue further identical updates.
+                        current = alarm;
                         Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.SystemIdle,
                             new Action(() =>
                             {
-                                current = ConfigSetViewModel.Instance.AlarmsList.Count;
                                 // Slot 2 takes over slot 1's bitmap and captions before slot 1 is
                                 // overwritten. Swapping these steps would copy the new alarm into
                                 // both slots.
@@ -153,9 +154,6 @@ namespace AiVideoSystem.View
                                 tbAlarmCamera2.Text = tbAlarmCamera1.Text;
 
 
-                                // current - 1 is the newest entry, because the list grows at the
-                                // end and is trimmed at the front.
-                                RealAlarms alarm = ConfigSetViewModel.Instance.AlarmsList[current - 1];
                                 System.Drawing.Bitmap image = PictureProcess.decodeBase64ToImage(alarm.Image);
                                 if (image != null)
                                 {
@@ -207,14 +205,13 @@ namespace AiVideoSystem.View
                                 }
                                 // Substring(5) drops the first five characters of Time, so Time
                                 // must be at least five characters long.
-                                tbAlarmTime1.Text = ConfigSetViewModel.Instance.AlarmsList[current - 1].Time.Substring(5);
-                                tbAlarmType1.Text = ConfigSetViewModel.Instance.AlarmsList[current - 1].AlarmDesc;
-                                tbAlarmCamera1.Text = ConfigSetViewModel.Instance.AlarmsList[current - 1].Camera;
+                                tbAlarmTime1.Text = alarm.Time.Substring(5);
+                                tbAlarmType1.Text = alarm.AlarmDesc;
+                                tbAlarmCamera1.Text = alarm.Camera;
                             }));
                     }
                     // Caps AlarmsList at 100 entries by dropping the oldest ones. This runs on the
-                    // worker thread, not the UI thread, while the UI update above reads the same
-                    // list by index.
+                    // worker thread; the UI update above uses the alarm it was handed.
                     while (ConfigSetViewModel.Instance.AlarmsList.Count > 100)
                     {
                         ConfigSetViewModel.Instance.AlarmsList.RemoveAt(0);
@@ -1566,7 +1563,7 @@ namespace AiVideoSystem.View
         /// </summary>
         private void ListBox_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            (e.Source as UIElement).CaptureMouse();
+            (e.Source as UIElement).ReleaseMouseCapture();
             Point point = Mouse.GetPosition(this);
             Point pointToScreen = this.PointToScreen(point);
             Camera data = ConfigSetViewModel.Instance.SelectedCamera;
@@ -1619,7 +1616,6 @@ namespace AiVideoSystem.View
                             if (ConfigSetViewModel.Instance.CameraPic != null)
                             {
                                 data.Player.CameraPlay(cam.panel, 1);
-                                picPlay[ConfigSetViewModel.Instance.CameraPic] = true;
                                 cam.wfh.Visibility = Visibility.Visible;
                                 picPlay[cam.panel] = true;
                                 data.IsPlay = true;
@@ -1786,15 +1782,14 @@ namespace AiVideoSystem.View
         }
 
         /// <summary>
-        /// Clears microphone after stopping it. A later AudioStart then does nothing, because
-        /// AudioInit will not create another one once IsLoadVoice is set.
+        /// Stops the microphone and keeps it, so a later AudioStart starts it again; AudioInit
+        /// does not create another one once IsLoadVoice is set.
         /// </summary>
         private void AudioStop()
         {
             if (microphone != null)
             {
                 microphone.Stop();
-                microphone = null;
             }
         }
 
