@@ -62,8 +62,8 @@ namespace AiVideoSystem.Controller
         {
             InitializeComponent();
             popup.IsOpen = true;
-            // This is a foreground thread with no exit, so it keeps running after the control
-            // unloads. IdleTime rises by one per second and is reset after more than 60 ticks
+            // This is a background thread with no exit, so it keeps running after the control
+            // unloads but does not keep the process alive. IdleTime rises by one per second and is reset after more than 60 ticks
             // while IsRunning is true, so for RTSP the replay text appears about once a minute.
             Thread thread = new Thread(new ThreadStart(() =>
             {
@@ -101,6 +101,7 @@ namespace AiVideoSystem.Controller
                     }
                 }
             }));
+            thread.IsBackground = true;
             thread.Start();
         }
 

@@ -139,7 +139,7 @@ namespace AiVideoSystem.Controller
         public event EventHandler Mouse_Click;
 
         /// <summary>
-        /// One of SDK, ONVIF, RTSP or FILE. Stop and CapturePicture act only on SDK and ONVIF.
+        /// One of SDK, ONVIF, RTSP or FILE. CapturePicture acts only on SDK and ONVIF.
         /// </summary>
         private string PlayType = "SDK";
         private string PlayName = string.Empty;
@@ -178,8 +178,8 @@ namespace AiVideoSystem.Controller
             InitializeComponent();
             popup.IsOpen = true;
 
-            // Watcher for replay requests. Its loop never exits and the thread is not a background
-            // thread, so it runs for the life of the process.
+            // Watcher for replay requests. Its loop never exits; it is a background thread, so it
+            // does not keep the process alive when the application closes.
             Thread faceThread = new Thread(() =>
             {
                 while (true)
@@ -215,6 +215,7 @@ namespace AiVideoSystem.Controller
                     }
                 }
             });
+            faceThread.IsBackground = true;
             faceThread.Start();
         }
 
@@ -265,8 +266,8 @@ namespace AiVideoSystem.Controller
             currentPlay = currentPlay == 0 ? 1 : 0;
 
             wfWfh.Visibility = Visibility.Visible;
-            // Any URL containing "rtsp" in any case counts as RTSP, otherwise FILE. Stop does
-            // nothing for either type.
+            // Any URL containing "rtsp" in any case counts as RTSP, otherwise FILE. Stop stops
+            // the captures for either type.
             PlayType = url.ToUpper().Contains("RTSP") ? "RTSP" : "FILE";
             PlayName = string.Format("{0}://{1}", PlayType, url);
             tbState.Text = "";
@@ -419,6 +420,10 @@ namespace AiVideoSystem.Controller
                         playCamera.Player.CameraStop(picPlayer);
                         break;
                     case "RTSP":
+                    case "FILE":
+                        //EmguPlay 打开的解码也停下，下次播放时重新打开
+                        if (_capture1 != null) { _capture1.Stop(); }
+                        if (_capture2 != null) { _capture2.Stop(); }
                         break;
                 }
                 tbState.Text = "播放停止";
@@ -581,7 +586,7 @@ namespace AiVideoSystem.Controller
                     bool b = playCamera.Player.CameraCapturePicture(fileName);
                     LocalLog.LogError("视频播放控件", "SDK截图长度＝" + ret.ToString(), "ret=" + b.ToString());
                     pic = image.Mat;
-                    base64 = Common.PictureProcess.decodeBytesToBase64(bytes);
+                    base64 = Convert.ToBase64String(bytes, 0, ret);//只取截图返回的长度
                 }
                 catch (Exception ex)
                 {

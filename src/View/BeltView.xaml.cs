@@ -41,6 +41,12 @@ namespace AiVideoSystem.View
 
         int realAlarmCount = 0;
 
+        //最近显示的报警
+        RealAlarms lastAlarm = null;
+
+        //页面在显示：离开页面时轮询线程结束
+        bool isRunning = true;
+
         /// <summary>
         /// 视频选择
         /// </summary>
@@ -91,7 +97,7 @@ namespace AiVideoSystem.View
             polyShowV.Visibility = Visibility.Visible;
 
             // Both polling threads are started from the constructor, before Page_Loaded fills
-            // playList. They end only when IsRunning becomes false.
+            // playList. They end when IsRunning becomes false or the page is unloaded.
             ReadPicture();
             CheckDeviceStatus();
         }
@@ -133,7 +139,7 @@ namespace AiVideoSystem.View
         {
             ThreadStart ts = new ThreadStart(() =>
             {
-                while (ConfigSetViewModel.Instance.IsRunning)
+                while (ConfigSetViewModel.Instance.IsRunning && isRunning)
                 {
                     for (int j = 0; j < ConfigSetViewModel.Instance.BeltCameraLists.Count; j++)
                     {
@@ -166,14 +172,14 @@ namespace AiVideoSystem.View
         {
             ThreadStart ts = new ThreadStart(() =>
             {
-                while (ConfigSetViewModel.Instance.IsRunning)
+                while (ConfigSetViewModel.Instance.IsRunning && isRunning)
                 {
                     CheckRealAlarm();
 
                     LocalLog.LogDebug("读取图片并显示", "显示列表数：" + playList.Count.ToString(), "摄像头数量" + ConfigSetViewModel.Instance.BeltCameraLists.Count.ToString());
-                    // playList is enumerated on this worker thread while the UI thread may add to
-                    // it during a drop. A change during the loop would throw and end the thread.
-                    foreach (var item in playList.Keys)
+                    // The UI thread may add to playList during a drop, so a copy of its keys is
+                    // enumerated here.
+                    foreach (var item in playList.Keys.ToList())
                     {
                         Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, new Action
                             (
@@ -268,12 +274,9 @@ namespace AiVideoSystem.View
                 (
                     () =>
                     {
-                        // realAlarmCount follows the list length after trimming. Once trimming
-                        // keeps the list at 100, a new alarm raises the count to 101 and gets
-                        // shown, and the trim brings it back to 100. If one alarm is added and one
-                        // removed between two polls, the count stays the same and that alarm is
-                        // never shown.
-                        if (realAlarmCount != ConfigSetViewModel.Instance.AlarmsList.Count)
+                        // The newest entry is compared with the last one shown, not the count,
+                        // which stays at 100 once trimming keeps the list at that size.
+                        if (ConfigSetViewModel.Instance.AlarmsList.Count > 0 && ConfigSetViewModel.Instance.AlarmsList[ConfigSetViewModel.Instance.AlarmsList.Count - 1] != lastAlarm)
                         {
                             try
                             {
@@ -298,6 +301,7 @@ namespace AiVideoSystem.View
                                 // The newest alarm is taken as the last entry, so the list must be
                                 // kept in order of arrival.
                                 RealAlarms alarms = (RealAlarms)ConfigSetViewModel.Instance.AlarmsList[realAlarmCount - 1];
+                                lastAlarm = alarms;
                                 LocalLog.LogInfo("显示报警", "base64长度=" + alarms.Image.Length.ToString(), ConfigSetViewModel.Instance.AlarmsList.Count.ToString());
                                 System.Drawing.Bitmap bit;
                                 // An empty Image string means the picture is loaded from the file
@@ -484,15 +488,15 @@ namespace AiVideoSystem.View
                             LogLogic.AddOperatorLog("用户操作", "检测曲线", "检测曲线");
                             mainFrame.Source = new Uri("/View/Chart.xaml", UriKind.Relative);
                             break;
-                        // The layout switch rebuilds pictureList and the selection map, but
-                        // playList is not cleared, so old tiles keep their entries and are still
-                        // polled.
+                        // The layout switch rebuilds pictureList, the selection map and playList,
+                        // and restores the saved cameras onto the new tiles.
                         case "gridDiv1":
                             ConfigSetViewModel.Instance.CurrentBeltCount = 1;
                             CloseAllCamera();
                             LoadAllPlay();
                             ClearPlayStatus();
                             ClearSelected();
+                            PlayCurrentList();
                             RefreshList();
                             break;
                         case "gridDiv4":
@@ -501,6 +505,7 @@ namespace AiVideoSystem.View
                             LoadAllPlay();
                             ClearPlayStatus();
                             ClearSelected();
+                            PlayCurrentList();
                             RefreshList();
                             break;
                         case "gridDiv9":
@@ -509,6 +514,7 @@ namespace AiVideoSystem.View
                             LoadAllPlay();
                             ClearPlayStatus();
                             ClearSelected();
+                            PlayCurrentList();
                             RefreshList();
                             break;
                         case "gridUp":
@@ -675,6 +681,7 @@ namespace AiVideoSystem.View
         /// </summary>
         private void CloseAllCamera()
         {
+            playList.Clear();
             foreach (PictureCamera item in pictureList)
             {
                 item.isPlaying = false;
@@ -693,10 +700,22 @@ namespace AiVideoSystem.View
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            // 页面卸载后再次显示时，重新启动轮询线程
+            if (!isRunning)
+            {
+                isRunning = true;
+                ReadPicture();
+                CheckDeviceStatus();
+            }
             LoadAllBackground();
             LoadAllPlay();
             ClearSelected();
             PlayCurrentList();
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            isRunning = false;
         }
 
         /// <summary>
@@ -760,7 +779,7 @@ namespace AiVideoSystem.View
         //拖拽结束。
         private void ListBox_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            ((UIElement)e.Source).CaptureMouse();
+            ((UIElement)e.Source).ReleaseMouseCapture();
             var point = Mouse.GetPosition(this);
 
             var p1 = this.PointToScreen(point);

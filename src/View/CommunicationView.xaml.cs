@@ -50,6 +50,7 @@ namespace AiVideoSystem.View
         private int lastFrontHold = -1;
         private int lastBackHold = -1;
         private int realAlarmCount = 0;       //实时报警数量
+        private RealAlarms lastAlarm = null;  //最近显示的报警
         private int currentAlarmPosition = 0; //当前报警位置
         private bool isRunning = true;
         //轮询对象锁
@@ -128,9 +129,9 @@ namespace AiVideoSystem.View
                             else
                             {
                                 #region 正常，同步护帮和视频
-                                // Status is checked only once a front hold camera has been chosen.
-                                // Before that, lastFrontHold is -1.
-                                if (lastFrontHold >= 0)
+                                // Status is checked only once a front hold camera has been chosen
+                                // from HoldCameras. Before that, lastFrontHold is -1.
+                                if (lastFrontHold >= 0 && lastFrontHold < ConfigSetViewModel.Instance.HoldCameras.Count)
                                 {
                                     if (ConfigSetViewModel.Instance.HoldCameras[lastFrontHold].Status == 1)
                                     {
@@ -186,7 +187,9 @@ namespace AiVideoSystem.View
                 // Any change in the list count counts as a new alarm. Only the last entry is
                 // drawn, so if several alarms arrive between two checks, only the newest reaches
                 // the top slot.
-                if (realAlarmCount != ConfigSetViewModel.Instance.AlarmsList.Count)
+                // The newest entry is compared with the last one shown, not the count, which
+                // stays at 100 once the list is trimmed to that size.
+                if (ConfigSetViewModel.Instance.AlarmsList.Count > 0 && ConfigSetViewModel.Instance.AlarmsList[ConfigSetViewModel.Instance.AlarmsList.Count - 1] != lastAlarm)
                 {
 
                     try
@@ -219,6 +222,7 @@ namespace AiVideoSystem.View
                         // filled from index Count - 1. realAlarmCount has just been set to that
                         // count.
                         var alarms = ConfigSetViewModel.Instance.AlarmsList[realAlarmCount - 1];
+                        lastAlarm = alarms;
                         LocalLog.LogInfo("显示报警", "base64长度=" + alarms.Image.Length, ConfigSetViewModel.Instance.AlarmsList.Count.ToString());
                         // A non-empty base64 Image wins. Otherwise the bitmap is loaded from the
                         // Picture path.
@@ -382,7 +386,8 @@ namespace AiVideoSystem.View
                                 //空闲时段存盘防止修改
                                 if (savePath.Contains("sample"))//只把样本保存到文件
                                 {
-                                    mask.Save(savePath.Replace(".jpg", "_" + (outputs[0].ClassId == 0 ? "展开" : "收起") + "_" + outputs[0].Score.ToString("f2") + ".jpg"));
+                                    //没有检测结果时按原名保存
+                                    mask.Save(outputs.Length == 0 ? savePath : savePath.Replace(".jpg", "_" + (outputs[0].ClassId == 0 ? "展开" : "收起") + "_" + outputs[0].Score.ToString("f2") + ".jpg"));
                                 }
                             }
 
@@ -458,18 +463,18 @@ namespace AiVideoSystem.View
                     // The hold camera is matched by IP against CameraList. The play settings come
                     // from the CameraList entry, not from the hold camera record.
                     Camera newCam = ConfigSetViewModel.Instance.CameraList.Where(a => a.Ip.Equals(fcamera.Ip)).FirstOrDefault();
-                    if (newCam == null)
+                    // Without a matching camera only the front hold stays blank; the back hold,
+                    // alarm, head/tail and loop threads below are still started.
+                    if (newCam != null)
                     {
-                        // Without a matching camera the method returns here, so the back hold,
-                        // alarm, head/tail and loop threads below are never started.
-                        return;
+                        LocalLog.LogDebug("播放前护帮摄像头", "Ip=" + newCam.Ip, "");
+                        ucFrontHold.Play(newCam);
                     }
-                    LocalLog.LogDebug("播放前护帮摄像头", "Ip=" + newCam.Ip, "");
-                    ucFrontHold.Play(newCam);
                 }
                 catch (Exception ex)
                 {
-                    LocalLog.LogError("视频重新导入", "前护帮视频出错" + fcamera.StreamType + fcamera.Url, ex.Message);
+                    // fcamera is null when FrontNum is past the end of HoldCameras.
+                    LocalLog.LogError("视频重新导入", "前护帮视频出错" + fcamera?.StreamType + fcamera?.Url, ex.Message);
                 }
                 lastFrontHold = ConfigSetViewModel.Instance.FrontNum;
             }
@@ -509,9 +514,9 @@ namespace AiVideoSystem.View
                     // 5 is the starting value and also stands for "not playing". It is set back to
                     // 5 whenever Play returns false.
                     int state = 5;//播放状态  1成功，2准备播放，3播放成功准备预位，4预位完成，9多视频安全播放特征点，0失败
-                    // This loop ignores isRunning and rechecks the alarm camera every 10 seconds
-                    // for the life of the process.
-                    while (true)
+                    // This loop rechecks the alarm camera every 10 seconds until the page clears
+                    // isRunning.
+                    while (isRunning)
                     {
                         if (ConfigSetViewModel.Instance.AlarmCamera != null)
                         {
@@ -631,7 +636,7 @@ namespace AiVideoSystem.View
                                     {
                                         order = 0;
                                     }
-                                    ConfigSetViewModel.Instance.LoopCameara = ConfigSetViewModel.Instance.CameraList[order];
+                                    ConfigSetViewModel.Instance.LoopCameara = ConfigSetViewModel.Instance.CameraList.Count > 0 ? ConfigSetViewModel.Instance.CameraList[order] : null;
                                     if (ConfigSetViewModel.Instance.LoopCameara != null)
                                     {
                                         if (ConfigSetViewModel.Instance.LoopCameara.Status == 1)
@@ -700,9 +705,9 @@ namespace AiVideoSystem.View
             #region 视频播放开始
             {
                 //首次播放或监控参数改变播放
-                if (lastFrontHold != ConfigSetViewModel.Instance.FrontNum)
+                // A FrontNum outside HoldCameras (-1 when there is no front hold) plays nothing.
+                if (lastFrontHold != ConfigSetViewModel.Instance.FrontNum && ConfigSetViewModel.Instance.FrontNum >= 0 && ConfigSetViewModel.Instance.FrontNum < ConfigSetViewModel.Instance.HoldCameras.Count)
                 {
-                    // FrontNum is used as an index with no range check.
                     var fcamera = ConfigSetViewModel.Instance.HoldCameras[ConfigSetViewModel.Instance.FrontNum];
                     try
                     {
@@ -753,7 +758,8 @@ namespace AiVideoSystem.View
             //后护帮不进行播放
             if (lastBackHold != ConfigSetViewModel.Instance.BackNum)
             {
-                var fcamera = ConfigSetViewModel.Instance.HoldCameras[ConfigSetViewModel.Instance.BackNum];
+                // BackNum is -1 when there is no back hold.
+                var fcamera = ConfigSetViewModel.Instance.BackNum >= 0 && ConfigSetViewModel.Instance.BackNum < ConfigSetViewModel.Instance.HoldCameras.Count ? ConfigSetViewModel.Instance.HoldCameras[ConfigSetViewModel.Instance.BackNum] : null;
                 try
                 {
 
@@ -1001,22 +1007,23 @@ namespace AiVideoSystem.View
                 tbAlarmType3.Text = tbAlarmType4.Text;
                 tbAlarmCamera3.Text = tbAlarmCamera4.Text;
 
-                // The entry shown in slot 1 is taken at Count - currentAlarmPosition - 4, before
-                // the position is incremented. With 10 alarms and position 0, index 6 is shown.
-                var alarms = ConfigSetViewModel.Instance.AlarmsList[realAlarmCount - currentAlarmPosition - 4];
+                // The older entry that comes into the bottom slot 4 is taken at Count -
+                // currentAlarmPosition - 5, before the position is incremented. With 10 alarms and
+                // position 0, index 5 is shown.
+                var alarms = ConfigSetViewModel.Instance.AlarmsList[realAlarmCount - currentAlarmPosition - 5];
                 Bitmap bit = PictureProcess.decodeBase64ToImage(alarms.Image);
                 if (bit != null)
                 {
-                    alarm_1.Image = bit;
+                    alarm_4.Image = bit;
                     Pen pen = new Pen(System.Drawing.Color.Red, 3);
-                    Graphics gs = Graphics.FromImage(alarm_1.Image);
+                    Graphics gs = Graphics.FromImage(alarm_4.Image);
                     var data = alarms.Boxes;
                     if (alarms.AlarmType.Equals("hold"))
                     {
                         var rects = JsonConvert.DeserializeObject<List<BoxesItem>>(data);
                         foreach (var rect in rects)
                         {
-                            Rectangle rect2 = new Rectangle((int)(rect.x * alarm_1.Image.Width), (int)(rect.y * alarm_1.Image.Height), (int)(rect.w * alarm_1.Image.Width), (int)(rect.h * alarm_1.Image.Height));
+                            Rectangle rect2 = new Rectangle((int)(rect.x * alarm_4.Image.Width), (int)(rect.y * alarm_4.Image.Height), (int)(rect.w * alarm_4.Image.Width), (int)(rect.h * alarm_4.Image.Height));
                             gs.DrawRectangle(pen, rect2);
                         }
                     }
@@ -1027,7 +1034,7 @@ namespace AiVideoSystem.View
                             var rects = JsonConvert.DeserializeObject<List<AlarmBoxes>>(data);
                             foreach (var rect in rects)
                             {
-                                Rectangle rect2 = new Rectangle((int)(rect.x * alarm_1.Image.Width), (int)(rect.y * alarm_1.Image.Height), (int)(rect.w * alarm_1.Image.Width), (int)(rect.h * alarm_1.Image.Height));
+                                Rectangle rect2 = new Rectangle((int)(rect.x * alarm_4.Image.Width), (int)(rect.y * alarm_4.Image.Height), (int)(rect.w * alarm_4.Image.Width), (int)(rect.h * alarm_4.Image.Height));
                                 gs.DrawRectangle(pen, rect2);
                             }
                         }
@@ -1036,7 +1043,7 @@ namespace AiVideoSystem.View
                             var datas = JsonConvert.DeserializeObject<RealAlarmDataZA>(alarms.Message);
                             for (int i = 0; i < datas.total; i++)
                             {
-                                Rectangle rect = new Rectangle((int)(datas.data[i].x * alarm_1.Image.Width), (int)(datas.data[i].y * alarm_1.Image.Height), (int)(datas.data[i].w * alarm_1.Image.Width), (int)(datas.data[i].h * alarm_1.Image.Height));
+                                Rectangle rect = new Rectangle((int)(datas.data[i].x * alarm_4.Image.Width), (int)(datas.data[i].y * alarm_4.Image.Height), (int)(datas.data[i].w * alarm_4.Image.Width), (int)(datas.data[i].h * alarm_4.Image.Height));
 
                                 gs.DrawRectangle(pen, rect);
                             }
@@ -1045,9 +1052,9 @@ namespace AiVideoSystem.View
 
                 }
 
-                tbAlarmTime1.Text = alarms.Time.Substring(5);
-                tbAlarmType1.Text = alarms.AlarmDesc;
-                tbAlarmCamera1.Text = alarms.Camera;
+                tbAlarmTime4.Text = alarms.Time.Substring(5);
+                tbAlarmType4.Text = alarms.AlarmDesc;
+                tbAlarmCamera4.Text = alarms.Camera;
 
             }
             catch (Exception ex)
