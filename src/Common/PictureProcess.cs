@@ -42,9 +42,9 @@ namespace AiVideoSystem.Common
         /// </summary>
         /// <param name="bmp">图片</param>
         /// <returns>Base64编码</returns>
-        public static string decodeImageToBase64(Bitmap bmp)
+        public static string encodeImageToBase64(Bitmap bmp)
         {
-            string bmp1 = "";
+            string base64Str = "";
             if (bmp == null)
             {
                 return null;
@@ -58,31 +58,31 @@ namespace AiVideoSystem.Common
                 ms.Read(arr, 0, (int)ms.Length);
                 ms.Close();
                 bmp.Dispose();
-                bmp1 = System.Convert.ToBase64String(arr);
+                base64Str = System.Convert.ToBase64String(arr);
             }
             catch (System.Exception e)
             {
                 LocalLog.LogError("图像处理", "图片转Base64出错", e.Message);
             }
-            return bmp1;
+            return base64Str;
         }
         /// <summary>
         /// 将图片转换为Base64编码8
         /// </summary>
         /// <param name="bmp">图片</param>
         /// <returns>Base64编码</returns>
-        public static string decodeBytesToBase64(byte[] bmp)
+        public static string encodeBytesToBase64(byte[] bmp)
         {
-            string bmp1 = "";
+            string base64Str = "";
             try
             {
-                bmp1 = System.Convert.ToBase64String(bmp);
+                base64Str = System.Convert.ToBase64String(bmp);
             }
             catch (System.Exception e)
             {
                 LocalLog.LogError("图像处理", "Byte[]转Base64出错", e.Message);
             }
-            return bmp1;
+            return base64Str;
         }
         /// <summary>
         /// 图片转换Base64编码
@@ -101,10 +101,9 @@ namespace AiVideoSystem.Common
 
             FileInfo f = new FileInfo(fileName);
 
-            long num = f.Length;
             // 从0开始读取，读取全部内容，并存储到字符数组buffer中
-            byte[] buffer = br.ReadBytes((int)num);
-            string base64Str = decodeBytesToBase64(buffer);
+            byte[] buffer = br.ReadBytes((int)f.Length);
+            string base64Str = encodeBytesToBase64(buffer);
             return base64Str;
         }
         /// <summary>

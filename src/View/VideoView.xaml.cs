@@ -1744,7 +1744,7 @@ namespace AiVideoSystem.View
         {
             nAudioDataLen += audioData.Length;
 
-            string data = PictureProcess.decodeBytesToBase64(audioData);
+            string data = PictureProcess.encodeBytesToBase64(audioData);
             sendData.SendData(data);
         }
 

@@ -1256,7 +1256,7 @@ namespace AiVideoSystem.ViewModel
                                 // The same reconstructed bytes are kept both as a file and as
                                 // base64 on the alarm, so the database record does not depend on
                                 // the file staying in place.
-                                warning.Image = PictureProcess.decodeBytesToBase64(jpg); //这里的图片时jpg格式，需要转化为原来报警中的图片为base64格式
+                                warning.Image = PictureProcess.encodeBytesToBase64(jpg); //这里的图片时jpg格式，需要转化为原来报警中的图片为base64格式
                                 warning.AiChanel = alarm.chnId;   //intell3传过来的通道号为3位数
                                 warning.AiCode = SocketHostDict[websocket].Ip;   //alarm.JSON序列化无用  IP为"0.0.0.0"
                                 warning.Seq = wsbinheader.slice_seq.ToString();

@@ -107,9 +107,8 @@ namespace AiVideoSystem.Common.Encryp
         }
         private static string Decrypt(string textStr)
         {
-            bool flag = textStr.Length <= 3 || textStr.Substring(0, 3) != ".@#";
             string result;
-            if (flag)
+            if (textStr.Length <= 3 || textStr.Substring(0, 3) != ".@#")
             {
                 result = textStr;
             }
@@ -124,9 +123,8 @@ namespace AiVideoSystem.Common.Encryp
         }
         private static string DecryptTxt(string textStr)
         {
-            bool flag = textStr.Length <= 6;
             string result;
-            if (flag)
+            if (textStr.Length <= 6)
             {
                 result = textStr;
             }
@@ -196,7 +194,6 @@ namespace AiVideoSystem.Common.Encryp
                 byte b = TempData[i];
                 ret.AppendFormat("{0:X2}", b);
             }
-            ret.ToString();
             return ret.ToString();
 
         }

@@ -26,8 +26,6 @@ namespace AiVideoSystem.Common
         /// <param name="count">目标个数</param>
         public static void HogDetect(Mat image, out MCvObjectDetection[] outObject, float threshold, int count = 1)
         {
-            // Unused in this method.
-            int[] sampleClassId = new int[sampleTypes];
             outObject = new MCvObjectDetection[count];
             // Score -1 marks an empty slot, so any kept detection ranks above it.
             for (int i = 0; i < count; i++)
