@@ -17,7 +17,6 @@ namespace AiVideoSystem.Model
             byte[] key = Encoding.ASCII.GetBytes("KEY_HERE");
             byte[] iv = Encoding.ASCII.GetBytes("IV__HERE");
             DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-            int kksize = des.KeySize;
             MemoryStream ms = new MemoryStream();
             CryptoStream encStream = new CryptoStream(ms, des.CreateEncryptor(key, iv), CryptoStreamMode.Write);
             StreamWriter sw = new StreamWriter(encStream);

@@ -67,12 +67,10 @@ namespace AiVideoSystem.Model
         }
 
 
-        public bool GetPreset(string url, string username, out List<string> statusCode)
+        public bool GetPreset(string url, string username, out List<string> presets)
         {
             string returnValue = string.Empty;
-            statusCode = new List<string>();
-            Dictionary<string, string> item = new Dictionary<string, string>();
-            List<Dictionary<string, string>> items = new List<Dictionary<string, string>>();
+            presets = new List<string>();
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -94,7 +92,7 @@ namespace AiVideoSystem.Model
                         JObject jobjItem = (JObject)objItem;
                         if (Convert.ToBoolean(jobjItem["preset"]))
                         {
-                            statusCode.Add(jobjItem["num"].ToString());
+                            presets.Add(jobjItem["num"].ToString());
                         }
                     }
                 }

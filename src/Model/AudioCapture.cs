@@ -8,7 +8,7 @@ namespace AiVideoSystem.Model
     /// P/Invoke declarations for the native capture library. Every entry point uses Cdecl, and each
     /// signature must match the library's exports.
     /// </summary>
-    static class Voice1
+    static class AudioCapture
     {
         [DllImport("AudioCaptureWin.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern System.IntPtr SDAudioCapture_New();
