@@ -331,12 +331,12 @@ namespace AiVideoSystem.Logic
         public int GetMaxRealAlarms()
         {
             string sql = string.Format("select max(id) from v_real_alarm where status='1'");
-            string dt = DB.Database.SelectOne(sql);
+            string maxId = DB.Database.SelectOne(sql);
             // SelectOne is treated as returning "" when there are no rows, and then the result is
             // 0.
-            if (dt != "")
+            if (maxId != "")
             {
-                return Convert.ToInt32(dt);
+                return Convert.ToInt32(maxId);
             }
             return 0;
         }
@@ -1055,11 +1055,8 @@ namespace AiVideoSystem.Logic
         }
         public int UserEdit(Model.Users user, bool isupdate = false)
         {
-            string sql = string.Empty;
-            string purv2 = string.Empty;
-            int isupdt = isupdate ? 1 : 0;
-            string teacherid = string.Empty;
-            return string.IsNullOrWhiteSpace(teacherid) ? 0 : Convert.ToInt32(teacherid);
+            string userId = string.Empty;
+            return string.IsNullOrWhiteSpace(userId) ? 0 : Convert.ToInt32(userId);
         }
         /// <summary>
         /// Calls the BackupAlarm stored procedure with the number of days. Errors are logged and

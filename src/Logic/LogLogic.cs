@@ -44,7 +44,7 @@ namespace AiVideoSystem.Logic
         //查询操作日志
         public static List<OperatorLog> QueryOperatorLog(string start, string end, string name, string position="", string host="")
         {
-            List<OperatorLog> operatorType = new List<OperatorLog>();
+            List<OperatorLog> operatorLogs = new List<OperatorLog>();
             // start and end are compared as strings inside BETWEEN, so both bounds must use the
             // same text format as the stored time column; both bounds are inclusive.
             string query = string.Format("SELECT * FROM logs WHERE time BETWEEN '{0}' AND '{1}'", Escape(start), Escape(end));
@@ -85,7 +85,7 @@ namespace AiVideoSystem.Logic
                         item.Name = row["operator_name"].ToString();
                         item.Url = row["url"].ToString();
 
-                        operatorType.Add(item);
+                        operatorLogs.Add(item);
                     }
                 }
             }
@@ -94,7 +94,7 @@ namespace AiVideoSystem.Logic
                 LogError("查询操作日志", "捕获到Exception", ex.Message);
             }
      
-            return operatorType;
+            return operatorLogs;
         }
 
         //本机IP地址

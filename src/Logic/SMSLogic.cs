@@ -65,13 +65,13 @@ namespace AiVideoSystem.Logic
 
         public void UpdateWarning(string id)
         {
-            string query = $"update warning_record set is_send = {1} where id = '{Escape(id)}'";
+            string query = $"update warning_record set is_send = 1 where id = '{Escape(id)}'";
             Database.UpdataDataTable(query);
         }
 
         public void UpdateMaintain(string id)
         {
-            string query = $"update maintain_record set is_send = {1} where id = '{Escape(id)}'";
+            string query = $"update maintain_record set is_send = 1 where id = '{Escape(id)}'";
             Database.UpdataDataTable(query);
         }
 
