@@ -392,9 +392,7 @@ namespace AiVideoSystem
            int i=0;
             foreach (string s in strRedut)
             {
-                string temp = s;
-                string result_1 = temp;
-                strRedut[i] = result_1;
+                strRedut[i] = s;
                 i++;
             }
             return strRedut;
