@@ -788,12 +788,12 @@ namespace AiVideoSystem.ViewModel
             try
             {
                 var target = JsonConvert.DeserializeObject<RealAlarms>(message);      //为了后面存储
-                var busi = JsonConvert.DeserializeObject<RealAlarmZA>(message);
-                if (busi.data.channelId != null && busi.data.channelId.Length > 0)
+                var alarmZA = JsonConvert.DeserializeObject<RealAlarmZA>(message);
+                if (alarmZA.data.channelId != null && alarmZA.data.channelId.Length > 0)
                 {
                     // Substring(1) drops the leading character of channelId so the value matches
                     // the chnId keys stored in ChnCameraDict.
-                    target.AiChanel = busi.data.channelId.Substring(1);
+                    target.AiChanel = alarmZA.data.channelId.Substring(1);
                 }
 
                 debug = debug + "realAlarm.AiChanel=" + target.AiChanel + "," + (ConfigSetViewModel.Instance.ChnCameraDict.ContainsKey(ip) ? "有|" + ConfigSetViewModel.Instance.ChnCameraDict[ip].ContainsKey(target.AiChanel).ToString() : "无") + ";";
@@ -805,7 +805,7 @@ namespace AiVideoSystem.ViewModel
                 target.Camera = camera.Ip;
                 // The host's own alarm time is kept when it is supplied, because the throttle in
                 // WebSocket4Net_ReceivedZA compares against this value.
-                target.Time = (busi.data.time != null && busi.data.time.Length > 0) ? busi.data.time : DateTime.Now.ToString();     //没有给报警时间时使用当前时间
+                target.Time = (alarmZA.data.time != null && alarmZA.data.time.Length > 0) ? alarmZA.data.time : DateTime.Now.ToString();     //没有给报警时间时使用当前时间
                 target.AiCode = ip;
                 debug = debug + "camera.Ip=" + camera.Ip;
                 target.Seq = "";
@@ -816,7 +816,7 @@ namespace AiVideoSystem.ViewModel
                 // the alarm is recorded at all. Sample-only pictures go to the sample folder and
                 // produce no alarm.
                 bool saveImage = false; //只存储图片，根据算法的要求--篇煤仓
-                    switch (busi.wst)  //根据算法类别保存
+                    switch (alarmZA.wst)  //根据算法类别保存
                     {
                         case "belt":
                             target.AlarmDesc = "皮带上有人";
@@ -854,7 +854,7 @@ namespace AiVideoSystem.ViewModel
                             // HatClothes is a bit mask: bit 1 enables the missing-hat alarm and
                             // bit 2 the missing-workwear alarm. The first detection that qualifies
                             // stops the scan, so its description wins.
-                            foreach (var item in busi.data.data)
+                            foreach (var item in alarmZA.data.data)
                             {
                                 //点式告警类型 0-未戴安全帽 1-安全帽样本，2-未穿工作服，3-工作服样本
                                 switch (item.nclass)
@@ -869,7 +869,7 @@ namespace AiVideoSystem.ViewModel
                                         break;
                                     case 1:
                                         target.AlarmDesc = "安全帽样本";
-                                        target.AlarmType = busi.wst;
+                                        target.AlarmType = alarmZA.wst;
                                         break;
                                     case 2:
                                         if ((ConfigSetViewModel.Instance.HatClothes & 2) == 2) //穿不穿
@@ -881,7 +881,7 @@ namespace AiVideoSystem.ViewModel
                                         break;
                                     case 3:
                                         target.AlarmDesc = "工作服样本";
-                                        target.AlarmType = busi.wst;
+                                        target.AlarmType = alarmZA.wst;
                                         break;
                                     default:
                                         break;
@@ -897,7 +897,7 @@ namespace AiVideoSystem.ViewModel
                         case "":
                             return;
                         default:
-                            target.AlarmDesc = busi.wst.Length > 0 ? busi.wst : "未知报警";
+                            target.AlarmDesc = alarmZA.wst.Length > 0 ? alarmZA.wst : "未知报警";
                             target.AlarmType = "UnKnown";
                             saveImage = true;
                             break;
@@ -912,7 +912,7 @@ namespace AiVideoSystem.ViewModel
                 if (ConfigSetViewModel.Instance.LastCamera1 != null && camera.Ip.Equals(ConfigSetViewModel.Instance.LastCamera1.Ip))
                 {
                     ConfigSetViewModel.Instance.AlarmPositionList1.Clear();
-                    foreach (var item in busi.data.data)
+                    foreach (var item in alarmZA.data.data)
                     {
                         var box = new RectangleFrame();
                         box.X = (int)(item.x * ConfigSetViewModel.Instance.AlarmVideoWidth);
@@ -934,7 +934,7 @@ namespace AiVideoSystem.ViewModel
                 if (ConfigSetViewModel.Instance.LoopCameara != null && camera.Ip.Equals(ConfigSetViewModel.Instance.LoopCameara.Ip))
                 {
                     ConfigSetViewModel.Instance.AlarmPositionList2.Clear();
-                    foreach (var item in busi.data.data)
+                    foreach (var item in alarmZA.data.data)
                     {
                         var box = new RectangleFrame();
                         box.X = (int)(item.x * ConfigSetViewModel.Instance.AlarmVideoWidth);
@@ -954,7 +954,7 @@ namespace AiVideoSystem.ViewModel
                 if (ConfigSetViewModel.Instance.AlarmCamera != null && camera.Ip.Equals(ConfigSetViewModel.Instance.AlarmCamera.Ip))
                 {
                     ConfigSetViewModel.Instance.AlarmPositionList3.Clear();
-                    foreach (var item in busi.data.data)
+                    foreach (var item in alarmZA.data.data)
                     {
                         var box = new RectangleFrame();
                         box.X = (int)(item.x * ConfigSetViewModel.Instance.AlarmVideoWidth);
@@ -975,9 +975,9 @@ namespace AiVideoSystem.ViewModel
                 // sample folder, without recording an alarm.
                 if (saveImage || ConfigSetViewModel.Instance.IsSaveSample)  //存储所有样本，包括合格产品
                 {
-                    if (busi != null && busi.ToString().Length > 0)
+                    if (alarmZA != null && alarmZA.ToString().Length > 0)
                     {
-                        string base64 = busi.data.image;
+                        string base64 = alarmZA.data.image;
                         string picName = ToFileName(string.Format("{0}_{1}_{2}.jpg", target.AlarmType, camera.Ip, DateTime.Now.ToString("yyyyMMdd-HHmmssfff")));
                         debug += string.Format("fileName={0},base64长度={1},type={2};", picName, base64.Length, saveImage);
                         Bitmap bm = PictureProcess.decodeBase64ToImage(base64);
@@ -996,9 +996,9 @@ namespace AiVideoSystem.ViewModel
                             target.ImageId = "";
                             target.Image = "图片转换出错";
                         }
-                        busi.data.image = picName;
+                        alarmZA.data.image = picName;
                         target.Picture = "alarm/" + picName;
-                        target.Boxes = JsonConvert.SerializeObject(busi.data.data);
+                        target.Boxes = JsonConvert.SerializeObject(alarmZA.data.data);
                     }
 
                 }
@@ -1009,8 +1009,8 @@ namespace AiVideoSystem.ViewModel
                     ConfigSetViewModel.Instance.ShownDataSendMsg("ZA实时报警[" + JsonConvert.SerializeObject(target) + "]", (int)TipColor.Blue);
                     // The image is emptied before data is serialized into Message, so the stored
                     // message holds the file name in Picture rather than the full base64 text.
-                    busi.data.image = "";    //intell3图片信息在Picture中，不需要包含在报警消息中    
-                    target.Message = JsonConvert.SerializeObject(busi.data);
+                    alarmZA.data.image = "";    //intell3图片信息在Picture中，不需要包含在报警消息中    
+                    target.Message = JsonConvert.SerializeObject(alarmZA.data);
                     logic.WriteRealAlarm(target);      //写入数据库例，和复制图片分开
                     ConfigSetViewModel.Instance.AlarmsList.Add(target);   //界面显示
                 }

@@ -72,7 +72,7 @@ namespace AiVideoSystem.ViewModel
                 //收到消息
                 socket.OnMessage = message =>
                 {
-                    JObject source2 = new JObject();
+                    JObject response = new JObject();
                     try
                     {
                         //UI通知
@@ -82,10 +82,10 @@ namespace AiVideoSystem.ViewModel
 
                         if (!message.Contains("type") || !message.Contains("method"))
                         {
-                            var result1 = new JObject();
-                            result1.Add(new JProperty("code", 800));
-                            result1.Add(new JProperty("reason", "数据格式不正确"));
-                            socket.Send(Convert.ToString(result1).Replace("\r\n", "").Replace("\n\r", ""));
+                            var error = new JObject();
+                            error.Add(new JProperty("code", 800));
+                            error.Add(new JProperty("reason", "数据格式不正确"));
+                            socket.Send(Convert.ToString(error).Replace("\r\n", "").Replace("\n\r", ""));
                             Stop(socket);
                             allSockets.Remove(socket);
                             if (ConfigSetViewModel.Instance.SocketTypeDict.ContainsKey(socket))
@@ -98,19 +98,19 @@ namespace AiVideoSystem.ViewModel
                         //远程传输数据
                         //处理客户端上传的煤机位置信息
                         var obj = JObject.Parse(message);
-                        source2 = new JObject();
+                        response = new JObject();
                         if (!obj.ContainsKey("type") || !obj.ContainsKey("method"))
                         {
-                            source2.Add(new JProperty("code", 800));
-                            source2.Add(new JProperty("reason", "非法数据"));
-                            source2.Add(new JProperty("type", "response"));
-                            source2.Add(new JProperty("method", obj["method"]));
-                            source2.Add(new JProperty("seq", obj["seq"]));
-                            source2.Add(new JProperty("body", " "));
+                            response.Add(new JProperty("code", 800));
+                            response.Add(new JProperty("reason", "非法数据"));
+                            response.Add(new JProperty("type", "response"));
+                            response.Add(new JProperty("method", obj["method"]));
+                            response.Add(new JProperty("seq", obj["seq"]));
+                            response.Add(new JProperty("body", " "));
                         }
                         else
                         {
-                            switch (((JToken)obj["method"]).ToString())
+                            switch (obj["method"].ToString())
                             {
                                 case "PutPostion":
                                 case "PutPosition":
@@ -142,12 +142,12 @@ namespace AiVideoSystem.ViewModel
                                         CloseWebSocketHoldDetection();
                                     }
                                     //返回
-                                    source2.Add(new JProperty("type", "response"));
-                                    source2.Add(new JProperty("method", obj["method"]));
-                                    source2.Add(new JProperty("seq", obj["seq"]));
-                                    source2.Add(new JProperty("body", " "));
-                                    source2.Add(new JProperty("code", 200));
-                                    source2.Add(new JProperty("reason", " "));
+                                    response.Add(new JProperty("type", "response"));
+                                    response.Add(new JProperty("method", obj["method"]));
+                                    response.Add(new JProperty("seq", obj["seq"]));
+                                    response.Add(new JProperty("body", " "));
+                                    response.Add(new JProperty("code", 200));
+                                    response.Add(new JProperty("reason", " "));
                                     if (ConfigSetViewModel.Instance.SocketTypeDict.ContainsKey(socket))
                                     {
                                         if (!ConfigSetViewModel.Instance.SocketTypeDict[socket].Contains("HOLD"))
@@ -177,12 +177,12 @@ namespace AiVideoSystem.ViewModel
                                     //报警
                                     SetCrossAlarm ca = JsonConvert.DeserializeObject<SetCrossAlarm>(message);
                                     //返回
-                                    source2.Add(new JProperty("type", "response"));
-                                    source2.Add(new JProperty("method", obj["method"]));
-                                    source2.Add(new JProperty("seq", obj["seq"]));
-                                    source2.Add(new JProperty("body", " "));
-                                    source2.Add(new JProperty("code", 200));
-                                    source2.Add(new JProperty("reason", " "));
+                                    response.Add(new JProperty("type", "response"));
+                                    response.Add(new JProperty("method", obj["method"]));
+                                    response.Add(new JProperty("seq", obj["seq"]));
+                                    response.Add(new JProperty("body", " "));
+                                    response.Add(new JProperty("code", 200));
+                                    response.Add(new JProperty("reason", " "));
                                     if (ConfigSetViewModel.Instance.SocketTypeDict.ContainsKey(socket))
                                     {
                                         if (!ConfigSetViewModel.Instance.SocketTypeDict[socket].Contains("ALARM"))
@@ -198,12 +198,12 @@ namespace AiVideoSystem.ViewModel
                                 case "SetCoalValue":
                                     SetCoalValue cv = JsonConvert.DeserializeObject<SetCoalValue>(message);
                                     //返回
-                                    source2.Add(new JProperty("type", "response"));
-                                    source2.Add(new JProperty("method", obj["method"]));
-                                    source2.Add(new JProperty("seq", obj["seq"]));
-                                    source2.Add(new JProperty("body", " "));
-                                    source2.Add(new JProperty("code", 200));
-                                    source2.Add(new JProperty("reason", " "));
+                                    response.Add(new JProperty("type", "response"));
+                                    response.Add(new JProperty("method", obj["method"]));
+                                    response.Add(new JProperty("seq", obj["seq"]));
+                                    response.Add(new JProperty("body", " "));
+                                    response.Add(new JProperty("code", 200));
+                                    response.Add(new JProperty("reason", " "));
                                     if (ConfigSetViewModel.Instance.SocketTypeDict.ContainsKey(socket))
                                     {
                                         if (!ConfigSetViewModel.Instance.SocketTypeDict[socket].Contains("COAL"))
@@ -219,12 +219,12 @@ namespace AiVideoSystem.ViewModel
                                 case "SetLaserRanging":
                                     SetLaserRanging lr = JsonConvert.DeserializeObject<SetLaserRanging>(message);
                                     //返回
-                                    source2.Add(new JProperty("type", "response"));
-                                    source2.Add(new JProperty("method", obj["method"]));
-                                    source2.Add(new JProperty("seq", obj["seq"]));
-                                    source2.Add(new JProperty("body", " "));
-                                    source2.Add(new JProperty("code", 200));
-                                    source2.Add(new JProperty("reason", " "));
+                                    response.Add(new JProperty("type", "response"));
+                                    response.Add(new JProperty("method", obj["method"]));
+                                    response.Add(new JProperty("seq", obj["seq"]));
+                                    response.Add(new JProperty("body", " "));
+                                    response.Add(new JProperty("code", 200));
+                                    response.Add(new JProperty("reason", " "));
                                     if (ConfigSetViewModel.Instance.SocketTypeDict.ContainsKey(socket))
                                     {
                                         if (!ConfigSetViewModel.Instance.SocketTypeDict[socket].Contains("LASER"))
@@ -239,12 +239,12 @@ namespace AiVideoSystem.ViewModel
                                     break;
                                 default:
                                     //返回
-                                    source2.Add(new JProperty("type", "response"));
-                                    source2.Add(new JProperty("method", obj["method"]));
-                                    source2.Add(new JProperty("seq", obj["seq"]));
-                                    source2.Add(new JProperty("body", " "));
-                                    source2.Add(new JProperty("code", 600));
-                                    source2.Add(new JProperty("reason", "暂时不支持"));
+                                    response.Add(new JProperty("type", "response"));
+                                    response.Add(new JProperty("method", obj["method"]));
+                                    response.Add(new JProperty("seq", obj["seq"]));
+                                    response.Add(new JProperty("body", " "));
+                                    response.Add(new JProperty("code", 600));
+                                    response.Add(new JProperty("reason", "暂时不支持"));
                                     ConfigSetViewModel.Instance.SocketTypeDict.Add(socket, "OTHER");
                                     break;
                             }
@@ -256,8 +256,8 @@ namespace AiVideoSystem.ViewModel
                         LocalLog.LogError(ex.StackTrace, "接收到煤机位置信息", ex.Message);
                     }
 
-                    ConfigSetViewModel.Instance.ShownDataSendMsg("返回客户端数据：[" + JsonConvert.SerializeObject(source2) + "]", 1);
-                    string str = Convert.ToString((object)source2);
+                    ConfigSetViewModel.Instance.ShownDataSendMsg("返回客户端数据：[" + JsonConvert.SerializeObject(response) + "]", 1);
+                    string str = Convert.ToString(response);
                     socket.Send(str.Replace("\r\n", "").Replace("\n\r", ""));
                 };
             });
@@ -884,15 +884,15 @@ namespace AiVideoSystem.ViewModel
                         }
                         ms += "websocket在列表中；";
 
-                        JObject source1 = JObject.Parse(e.Message);
-                        if (!source1.ContainsKey("type") || !source1.ContainsKey("body"))
+                        JObject received = JObject.Parse(e.Message);
+                        if (!received.ContainsKey("type") || !received.ContainsKey("body"))
                         {
                             LocalLog.LogDebug("服务方数据接收", "没有type/body字段,不做处理", e.Message);
                             return;
                         }
                         ms += "数据中包含type和body字段；";
                         //检测结果数据解析
-                        if (((JToken)source1["type"]).ToString().Equals("notice"))
+                        if (received["type"].ToString().Equals("notice"))
                         {
                             HoldResult result = JsonConvert.DeserializeObject<HoldResult>(e.Message);
                             HoldAnalysis ha1 = SocketDict[websocket];
@@ -1114,7 +1114,7 @@ namespace AiVideoSystem.ViewModel
             //线程池个数
             LocalLog.LogDebug("服务方数据接收", "线程池中可用线程数：" + minWorketThreads.ToString(), "可用异步 I/O 线程数：" + minCompletionPortThreads.ToString());
             WebSocket4Net.WebSocket websocket = sender as WebSocket4Net.WebSocket;
-            JObject source1 = JObject.Parse(e.Message);
+            JObject received = JObject.Parse(e.Message);
             //取分析服务端信息
             HoldAnalysis ha = null;
             try
@@ -1131,7 +1131,7 @@ namespace AiVideoSystem.ViewModel
                 }
                 ha = SocketDict[websocket];
                 //检查数据合法性
-                if (!source1.ContainsKey("wst") || !source1.ContainsKey("data"))
+                if (!received.ContainsKey("wst") || !received.ContainsKey("data"))
                 {
                     LocalLog.LogDebug("服务方数据接收", "没有wst/data字段,不做处理", e.Message);
                     return;
@@ -1147,7 +1147,7 @@ namespace AiVideoSystem.ViewModel
                 try
                 {
                     //检查数据类型
-                    if (((JToken)source1["wst"]).ToString().Equals("sprag"))
+                    if (received["wst"].ToString().Equals("sprag"))
                     {
                         //检测结果数据解析
                         RealAlarmZA result = JsonConvert.DeserializeObject<RealAlarmZA>(e.Message);
@@ -1299,7 +1299,7 @@ namespace AiVideoSystem.ViewModel
                             #endregion
                         }
                     }
-                    else if (((JToken)source1["wst"]).ToString().Equals("sprag_fold"))
+                    else if (received["wst"].ToString().Equals("sprag_fold"))
                     {
                         //检测结果数据解析
                         RealAlarmZA result = JsonConvert.DeserializeObject<RealAlarmZA>(e.Message);

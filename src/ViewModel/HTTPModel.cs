@@ -26,7 +26,7 @@ namespace AiVideoSystem.ViewModel
                     ConfigSetViewModel.Instance.UploadUser,
                     ConfigSetViewModel.Instance.UploadPasswd);
             var res = HttpSend(url, data, "GET");
-            Dictionary<string, string> resDic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(res);
+            Dictionary<string, string> resDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(res);
             if (!resDic.ContainsKey("access_token"))
             {
                 return "取Token失败";
@@ -53,7 +53,7 @@ namespace AiVideoSystem.ViewModel
                 ConfigSetViewModel.Instance.UploadPort);
             string data = string.Format("/jy-essa/electronicSeal/camera/mineStatus?mineId={0}", ConfigSetViewModel.Instance.MineId);
             var res = HttpSend(url, data, "GET");
-            Dictionary<string, string> resDic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(res);
+            Dictionary<string, string> resDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(res);
             if (!resDic.ContainsKey("code") || !resDic["code"].Equals("0"))
             {
                 return "取状态失败";
@@ -61,7 +61,7 @@ namespace AiVideoSystem.ViewModel
             }
             else
             {
-                resDic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(resDic["data"]);
+                resDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(resDic["data"]);
                 return resDic["status"];
             }
         }
@@ -132,7 +132,7 @@ namespace AiVideoSystem.ViewModel
 
         private static string GetResult(string strRet)
         {
-            Dictionary<string, string> resDic = (Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(strRet);
+            Dictionary<string, string> resDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(strRet);
             JObject jo = JObject.Parse(strRet);
 
             try
