@@ -146,11 +146,11 @@ namespace AiVideoSystem.View
                         var camera = ConfigSetViewModel.Instance.BeltCameraLists[j];
                         if (Communication.IsPing(camera.Ip))
                         {
-                            camera.Status = 1;
+                            camera.Status = (int)CameraStatus.Valid;
                         }
                         else
                         {
-                            camera.Status = 2;
+                            camera.Status = (int)CameraStatus.DisConnect;
                         }
                     }
 
@@ -525,49 +525,49 @@ namespace AiVideoSystem.View
                             // and 0 gives -1, which truncates to 255.
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 21, 0);
+                            PTZCommand(currentPic, ptz, 21, PtzState.ActionStart);
                             break;
                         case "gridDown":
                             ptz.Cmd = "down";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 22, 0);
+                            PTZCommand(currentPic, ptz, 22, PtzState.ActionStart);
                             break;
                         case "gridLeft":
                             ptz.Cmd = "left";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 23, 0);
+                            PTZCommand(currentPic, ptz, 23, PtzState.ActionStart);
                             break;
                         case "gridRight":
                             ptz.Cmd = "right";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 24, 0);
+                            PTZCommand(currentPic, ptz, 24, PtzState.ActionStart);
                             break;
                         case "gridFar":
                             ptz.Cmd = "focusFar";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 14, 0);
+                            PTZCommand(currentPic, ptz, 14, PtzState.ActionStart);
                             break;
                         case "gridNear":
                             ptz.Cmd = "focusNear";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 13, 0);
+                            PTZCommand(currentPic, ptz, 13, PtzState.ActionStart);
                             break;
                         case "gridAdd":
                             ptz.Cmd = "zoomIn";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 11, 0);
+                            PTZCommand(currentPic, ptz, 11, PtzState.ActionStart);
                             break;
                         case "gridSub":
                             ptz.Cmd = "zoomOut";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 12, 0);
+                            PTZCommand(currentPic, ptz, 12, PtzState.ActionStart);
                             break;
                         case "gridPresetGoto":
                             if (cbPresetPosition.Text.Length > 0)
@@ -592,14 +592,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "wiperClose";
                                 ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 3, 1);
+                                PTZCommand(currentPic, ptz, 3, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "wiperOpen";
                                 ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 3, 0);
+                                PTZCommand(currentPic, ptz, 3, PtzState.ActionStart);
                             }
                             // The flag is flipped even when PTZCommand returned early because no
                             // camera was selected.
@@ -613,14 +613,14 @@ namespace AiVideoSystem.View
                                 // focus, presets and the wiper use the shifted speed.
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 5, 1);
+                                PTZCommand(currentPic, ptz, 5, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "heatOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 5, 0);
+                                PTZCommand(currentPic, ptz, 5, PtzState.ActionStart);
                             }
                             isHeat = !isHeat;
                             break;
@@ -630,14 +630,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "fanClose";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 4, 1);
+                                PTZCommand(currentPic, ptz, 4, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "fanOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 4, 0);
+                                PTZCommand(currentPic, ptz, 4, PtzState.ActionStart);
                             }
                             isFan = !isFan;
                             break;
@@ -647,14 +647,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "lightClose";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 2, 1);
+                                PTZCommand(currentPic, ptz, 2, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "lightOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 2, 0);
+                                PTZCommand(currentPic, ptz, 2, PtzState.ActionStart);
                             }
                             isLight = !isLight;
                             break;

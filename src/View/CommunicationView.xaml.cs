@@ -133,7 +133,7 @@ namespace AiVideoSystem.View
                                 // from HoldCameras. Before that, lastFrontHold is -1.
                                 if (lastFrontHold >= 0 && lastFrontHold < ConfigSetViewModel.Instance.HoldCameras.Count)
                                 {
-                                    if (ConfigSetViewModel.Instance.HoldCameras[lastFrontHold].Status == 1)
+                                    if (ConfigSetViewModel.Instance.HoldCameras[lastFrontHold].Status == (int)CameraStatus.Valid)
                                     {
                                         count = 0;
                                         pathFronColor.Fill = (SolidColorBrush)System.Windows.Media.Brushes.Green;
@@ -586,7 +586,7 @@ namespace AiVideoSystem.View
 
                                     // Only a camera whose status is 1 is played. Otherwise the
                                     // player keeps its previous feed while the label changes.
-                                    if (ConfigSetViewModel.Instance.HeadTailCamera.Status == 1)
+                                    if (ConfigSetViewModel.Instance.HeadTailCamera.Status == (int)CameraStatus.Valid)
                                     {
                                         ucVideoPlayer1.Play(ConfigSetViewModel.Instance.HeadTailCamera);
                                     }
@@ -639,7 +639,7 @@ namespace AiVideoSystem.View
                                     ConfigSetViewModel.Instance.LoopCameara = ConfigSetViewModel.Instance.CameraList.Count > 0 ? ConfigSetViewModel.Instance.CameraList[order] : null;
                                     if (ConfigSetViewModel.Instance.LoopCameara != null)
                                     {
-                                        if (ConfigSetViewModel.Instance.LoopCameara.Status == 1)
+                                        if (ConfigSetViewModel.Instance.LoopCameara.Status == (int)CameraStatus.Valid)
                                         {
                                             ucVideoPlayer2.SetPlayState("");
                                             ucVideoPlayer2.Play(ConfigSetViewModel.Instance.LoopCameara);

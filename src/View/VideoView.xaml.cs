@@ -628,49 +628,49 @@ namespace AiVideoSystem.View
                             // The numeric command codes are sent with action 0 (start) here.
                             // Grid_ButtonUp sends the same code with action 1 (stop), so each
                             // press-and-hold pair must use matching codes in both handlers.
-                            PTZCommand(currentPic, ptz, 21, 0);
+                            PTZCommand(currentPic, ptz, 21, PtzState.ActionStart);
                             break;
                         case "gridDown":
                             ptz.Cmd = "down";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 22, 0);
+                            PTZCommand(currentPic, ptz, 22, PtzState.ActionStart);
                             break;
                         case "gridLeft":
                             ptz.Cmd = "left";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 23, 0);
+                            PTZCommand(currentPic, ptz, 23, PtzState.ActionStart);
                             break;
                         case "gridRight":
                             ptz.Cmd = "right";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 24, 0);
+                            PTZCommand(currentPic, ptz, 24, PtzState.ActionStart);
                             break;
                         case "gridFar":
                             ptz.Cmd = "focusFar";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 14, 0);
+                            PTZCommand(currentPic, ptz, 14, PtzState.ActionStart);
                             break;
                         case "gridNear":
                             ptz.Cmd = "focusNear";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 13, 0);
+                            PTZCommand(currentPic, ptz, 13, PtzState.ActionStart);
                             break;
                         case "gridAdd":
                             ptz.Cmd = "zoomIn";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 11, 0);
+                            PTZCommand(currentPic, ptz, 11, PtzState.ActionStart);
                             break;
                         case "gridSub":
                             ptz.Cmd = "zoomOut";
                             ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 12, 0);
+                            PTZCommand(currentPic, ptz, 12, PtzState.ActionStart);
                             break;
                         case "gridPresetGoto":
                             if (cbPresetPosition.Text.Length > 0)
@@ -692,14 +692,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "wiperClose";
                                 ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 3, 1);
+                                PTZCommand(currentPic, ptz, 3, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "wiperOpen";
                                 ptz.speed = (byte)((ConfigSetViewModel.Instance.PtzSpeed << 3) - 1);
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 3, 0);
+                                PTZCommand(currentPic, ptz, 3, PtzState.ActionStart);
                             }
                             isWiper = !isWiper;
                             break;
@@ -711,14 +711,14 @@ namespace AiVideoSystem.View
                                 // the scaled speed.
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 5, 1);
+                                PTZCommand(currentPic, ptz, 5, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "heatOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 5, 0);
+                                PTZCommand(currentPic, ptz, 5, PtzState.ActionStart);
                             }
                             isHeat = !isHeat;
                             break;
@@ -728,14 +728,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "fanClose";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 4, 1);
+                                PTZCommand(currentPic, ptz, 4, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "fanOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 4, 0);
+                                PTZCommand(currentPic, ptz, 4, PtzState.ActionStart);
                             }
                             isFan = !isFan;
                             break;
@@ -745,14 +745,14 @@ namespace AiVideoSystem.View
                                 ptz.Cmd = "lightClose";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 2, 1);
+                                PTZCommand(currentPic, ptz, 2, PtzState.ActionStop);
                             }
                             else
                             {
                                 ptz.Cmd = "lightOpen";
                                 ptz.speed = 0;
                                 ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                                PTZCommand(currentPic, ptz, 2, 0);
+                                PTZCommand(currentPic, ptz, 2, PtzState.ActionStart);
                             }
                             isLight = !isLight;
                             break;
@@ -1090,42 +1090,42 @@ namespace AiVideoSystem.View
                         case "gridUp":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 21, 1);
+                            PTZCommand(currentPic, ptz, 21, PtzState.ActionStop);
                             break;
                         case "gridDown":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 22, 1);
+                            PTZCommand(currentPic, ptz, 22, PtzState.ActionStop);
                             break;
                         case "gridLeft":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 23, 1);
+                            PTZCommand(currentPic, ptz, 23, PtzState.ActionStop);
                             break;
                         case "gridRight":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 24, 1);
+                            PTZCommand(currentPic, ptz, 24, PtzState.ActionStop);
                             break;
                         case "gridFar":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 14, 1);
+                            PTZCommand(currentPic, ptz, 14, PtzState.ActionStop);
                             break;
                         case "gridNear":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 13, 1);
+                            PTZCommand(currentPic, ptz, 13, PtzState.ActionStop);
                             break;
                         case "gridAdd":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 11, 1);
+                            PTZCommand(currentPic, ptz, 11, PtzState.ActionStop);
                             break;
                         case "gridSub":
                             ptz.Cmd = "stop";
                             ptz.addr = (byte)ConfigSetViewModel.Instance.PtzAddress;
-                            PTZCommand(currentPic, ptz, 12, 1);
+                            PTZCommand(currentPic, ptz, 12, PtzState.ActionStop);
                             break;
                     }
                 }
