@@ -1,19 +1,7 @@
-using AiVideoSystem.Model;
 using AiVideoSystem.ViewModel;
-using Core.IO;
-using Emgu.CV;
-using Emgu.CV.Structure;
-using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Linq;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-
 
 namespace AiVideoSystem.Controller
 {
