@@ -1055,8 +1055,7 @@ namespace AiVideoSystem.Logic
         }
         public int UserEdit(Model.Users user, bool isupdate = false)
         {
-            string userId = string.Empty;
-            return string.IsNullOrWhiteSpace(userId) ? 0 : Convert.ToInt32(userId);
+            return 0;
         }
         /// <summary>
         /// Calls the BackupAlarm stored procedure with the number of days. Errors are logged and

@@ -497,12 +497,6 @@ namespace AiVideoSystem
             // already present in the text therefore also splits a field.
             text = text.Replace(split, "~");
             string[] bb = System.Text.RegularExpressions.Regex.Split(text, "~", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            int Index = 0;
-            foreach (string b in bb)
-            {
-                bb[Index] = b;
-                Index++;
-            }
             return bb;
         }
         /// <summary>

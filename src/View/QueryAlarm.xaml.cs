@@ -389,12 +389,6 @@ namespace AiVideoSystem
             text = text.Replace(",", "~");
             System.Text.RegularExpressions.RegexOptions options = System.Text.RegularExpressions.RegexOptions.IgnoreCase;
             string[] strRedut = Regex.Split(text, "~", options);
-           int i=0;
-            foreach (string s in strRedut)
-            {
-                strRedut[i] = s;
-                i++;
-            }
             return strRedut;
         }
         private void pic_MouseEnter(object sender, EventArgs e)
