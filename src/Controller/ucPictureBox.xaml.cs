@@ -63,8 +63,9 @@ namespace AiVideoSystem.Controller
             InitializeComponent();
             popup.IsOpen = true;
             // This is a background thread with no exit, so it keeps running after the control
-            // unloads but does not keep the process alive. IdleTime rises by one per second and is reset after more than 60 ticks
-            // while IsRunning is true, so for RTSP the replay text appears about once a minute.
+            // unloads but does not keep the process alive. IdleTime rises by one per second and
+            // is reset after more than 60 ticks while IsRunning is true, so for RTSP the replay
+            // text appears about once a minute.
             Thread thread = new Thread(new ThreadStart(() =>
             {
                 while (true)

@@ -184,11 +184,10 @@ namespace AiVideoSystem.View
         {
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.SystemIdle, (Action)(() =>
             {
-                // Any change in the list count counts as a new alarm. Only the last entry is
+                // The newest entry is compared with the last one shown, not the count, which
+                // stays at 100 once the list is trimmed to that size. Only the last entry is
                 // drawn, so if several alarms arrive between two checks, only the newest reaches
                 // the top slot.
-                // The newest entry is compared with the last one shown, not the count, which
-                // stays at 100 once the list is trimmed to that size.
                 if (ConfigSetViewModel.Instance.AlarmsList.Count > 0 && ConfigSetViewModel.Instance.AlarmsList[ConfigSetViewModel.Instance.AlarmsList.Count - 1] != lastAlarm)
                 {
 
